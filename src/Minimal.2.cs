@@ -63,21 +63,25 @@ namespace Convert_V2
 			listView1.MouseWheel += listView1_MouseWheel;
 
 			AppDir = Path.GetFullPath(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData));
-			bootDrive = Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.System));
+			bootDrive = Path.GetPathRoot(Path.GetFullPath(Environment.GetFolderPath(Environment.SpecialFolder.System) + Path.DirectorySeparatorChar));
 
 			// The shared image temp folder sits at the root of the boot drive. Full control for
 			// Users is granted on children only (InheritOnly), not on the folder itself.
-			if (!Directory.Exists(bootDrive + "\\imgTmp"))
+			if (!Directory.Exists(bootDrive + "imgTmp"))
 				{
-				try { Directory.CreateDirectory(bootDrive + "\\imgTmp"); }
+				try { Directory.CreateDirectory(bootDrive + "imgTmp"); }
 				catch (Exception ex) { MessageBox.Show(ex.ToString()); }
 
 				//http://stackoverflow.com/questions/9481935/setting-directory-access-control-in-c-sharp
 
-				var directoryInfo = new DirectoryInfo(bootDrive + "\\imgTmp");
-				var directorySecurity = directoryInfo.GetAccessControl();
-				directorySecurity.AddAccessRule(new FileSystemAccessRule("Users", FileSystemRights.FullControl, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.InheritOnly, AccessControlType.Allow));
-				directoryInfo.SetAccessControl(directorySecurity);
+				try
+					{
+					var directoryInfo = new DirectoryInfo(bootDrive + "imgTmp");
+					var directorySecurity = directoryInfo.GetAccessControl();
+					directorySecurity.AddAccessRule(new FileSystemAccessRule("Users", FileSystemRights.FullControl, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.InheritOnly, AccessControlType.Allow));
+					directoryInfo.SetAccessControl(directorySecurity);
+					}
+				catch (PlatformNotSupportedException) { }
 				}
 			// bootDrive already ends in a backslash, so this gives a path like "C:\imgTmp".
 			imageTemp = bootDrive + "imgTmp";
@@ -705,6 +709,16 @@ namespace Convert_V2
 			scopes.trackBar1.Value = scopes.trackBar1.Minimum;
 			}
 
+		private void updateDuration()
+			{
+			// The frame count is the duration (hh:mm:ss.ff) in seconds times the frame rate,
+			// rounded to whole frames.
+			string[] t = Regex.Split(duration, ":");
+			frmrt = double.Parse(fps, CultureInfo.InvariantCulture);
+			numFrames = Math.Round((double.Parse(t[0], CultureInfo.InvariantCulture) * 3600 + double.Parse(t[1], CultureInfo.InvariantCulture) * 60 + double.Parse(t[2], CultureInfo.InvariantCulture)) * frmrt, 0);
+			labelDuration.Text = numFrames.ToString(CultureInfo.InvariantCulture);
+			}
+
 		private void updatePictureBox()
 			{
 			switch (DARVal)
@@ -882,6 +896,7 @@ namespace Convert_V2
 				labelI.Visible = false;
 				labelChannels.Text = "2";
 				argz = "-threads 8 -i \"" + origFile + "\"";
+				string TC;
 				doProcess("ffmbc.exe", 1, 1, 1, 0);
 				// The encoder reports stream info on stderr, so parsing works on the "error" text
 				// split on whitespace; any token rule below depends on that token layout.

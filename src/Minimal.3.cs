@@ -530,7 +530,7 @@ namespace Convert_V2
 					proc.ErrorDataReceived += new DataReceivedEventHandler(this.ErrorHandler);
 					// Both handlers are attached to ErrorDataReceived. Output from stdout is read
 					// but raises no handler here.
-					proc.ErrorDataReceived += new DataReceivedEventHandler(this.OutputHandler);
+					proc.ErrorDataReceived += new DataReceivedEventHandler(this.ErrorHandler2);
 					proc.Start();
 					// Both streams are redirected, so both must be read asynchronously before
 					// WaitForExit. Otherwise a full pipe buffer can stall the encoder.

@@ -208,7 +208,7 @@ namespace Convert_V2
         string passwd;
         string probeOutput;
         string renderDir;
-        int ntscStandard;
+        int NTSC;
         public int bt709Flag;
         string proc;
         string newName;
@@ -264,7 +264,7 @@ namespace Convert_V2
         int hasTimecode;
         string bitrate;
         string movie;
-        string pixelFormat;
+        string pix_fmt;
         string currFileName;
         int fileListBoxcount;
         int index;
