@@ -637,10 +637,12 @@ namespace Convert_V2
 			e.DrawDefault = true;
 			Color color1 = Color.FromArgb(40, 40, 40);
 			Color color2 = Color.FromArgb(60, 60, 60);
-			// Odd rows use the darker gray, even rows the lighter one, both at alpha 125.
-			e.Item.BackColor = (e.ItemIndex % 2) == 1 ?
+			// Odd rows use the darker gray, even rows the lighter one, both at alpha 125. Setting
+			// the colour repaints the row under Mono, so it is set only when it changes.
+			Color rowColor = (e.ItemIndex % 2) == 1 ?
 				Color.FromArgb(125, color1.R, color1.G, color1.B) :
 				Color.FromArgb(125, color2.R, color2.G, color2.B);
+			if (e.Item.BackColor != rowColor) e.Item.BackColor = rowColor;
 			e.Item.UseItemStyleForSubItems = true;
 			}
 		void listView1_SelectedIndexChanged(object sender, EventArgs e)
@@ -838,8 +840,8 @@ namespace Convert_V2
 				catch { }
 				}
 			doProcess("ffmpeg.exe", 1, 0, 1, 0);
-			// If the encoder wrote nothing, Load throws and the preview stays empty.
-			try { pictureBox1.Load(tmpDirRoot + "\\ref.jpg"); }
+			// If the encoder wrote nothing, reading it throws and the preview stays empty.
+			try { pictureBox1.Image = Image.FromStream(new MemoryStream(File.ReadAllBytes(tmpDirRoot + "\\ref.jpg"))); }
 			catch { }
 			}
 

@@ -460,7 +460,7 @@ namespace Convert_V2
                 {
                     // Nothing is written when ref.jpg is absent, even after the user has chosen a
                     // name.
-                    Bitmap sBit = (Bitmap)Image.FromFile(tmpDirRoot + "\\ref.jpg", true);
+                    Bitmap sBit = (Bitmap)Image.FromStream(new MemoryStream(File.ReadAllBytes(tmpDirRoot + "\\ref.jpg")), true);
                     sBit.Save(outSave.FileName, System.Drawing.Imaging.ImageFormat.Tiff);
                 }
             }

@@ -190,7 +190,7 @@ public partial class _4K_Crop : Form
 		doProcess();
 		if (File.Exists(tmpDirRoot + "\\cropref.tif"))
 		{
-			pictureBox1.Load(tmpDirRoot + "\\cropref.tif");
+			pictureBox1.Image = Image.FromStream(new MemoryStream(File.ReadAllBytes(tmpDirRoot + "\\cropref.tif")));
 		}
 		panel2.Visible = false;
 	}

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Windows.Forms;
 using Convert_V2.Properties;
 using Xunit;
 
@@ -14,9 +13,8 @@ namespace Convert_V2.Tests
 			Settings.Default.rootDir = output;
 			Settings.Default.Save();
 
-			using (var form = new Minimal())
+			using (var form = Forms.Main())
 			{
-				form.Show();
 				Assert.Equal(output, form.textBoxRootDir.Text);
 				string log = Forms.Get<string>(form, "logFileDir") + "\\" + Forms.Get<string>(form, "logFileName");
 				Assert.StartsWith("FenriNia Convert V2", File.ReadAllText(log));
