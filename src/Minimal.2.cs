@@ -357,6 +357,50 @@ namespace Convert_V2
 			toolTip1.SetToolTip(buttonOptions, "");
 			}
 
+		void toolStripMenuItem20_Click(object sender, EventArgs e)
+			{
+			buttonCodec.Text = "ProRes 4K";
+			buttonOptions.Text = "4:2:2";
+			buttonQuality.Text = "hq";
+			if(op == "images")
+				{
+				textBoxAudio.Visible = true;
+				checkBoxAudio.Visible = true;
+				}
+
+			disableButtons();
+
+			checkBox4K.Enabled = true;
+			checkBoxStereo.Enabled = true;
+			checkBoxScale.Enabled = true;
+			checkBoxConform.Enabled = true;
+			button3.Enabled = true;
+			checkBoxH.Enabled = true;
+			checkBoxV.Enabled = true;
+
+			toolTip1.SetToolTip(buttonOptions, "");
+			pictureBoxReel.Visible = true;
+			}
+
+		void k444DownScaleToolStripMenuItem_Click(object sender, EventArgs e)
+			{
+			buttonCodec.Text = "4K DownScale";
+			buttonOptions.Text = "ProRes";
+			buttonQuality.Text = "4:4:4";
+			if(op == "images")
+				{
+				textBoxAudio.Visible = true;
+				checkBoxAudio.Visible = true;
+				}
+
+			disableButtons();
+
+			// Shown after disableButtons, which hides them: they pick the range of the scale.
+			radioButton1.Visible = true;
+			radioButton2.Visible = true;
+			toolTip1.SetToolTip(buttonOptions, "");
+			}
+
 		void toolStripMenuItem40_Click(object sender, EventArgs e)
 			{
 			checkBoxStereo.Text = "44.1k 16-bit";
@@ -378,6 +422,12 @@ namespace Convert_V2
 		void toolStripMenuItem44_Click(object sender, EventArgs e)
 			{
 			checkBoxStereo.Text = "48k 24-bit";
+			checkBoxStereo.Checked = true;
+			}
+			
+		void noAudioToolStripMenuItem_Click(object sender, EventArgs e)
+			{
+			checkBoxStereo.Text = "No Audio";
 			checkBoxStereo.Checked = true;
 			}
 			
@@ -875,7 +925,14 @@ namespace Convert_V2
 
 		void checkBoxLUT_CheckedChanged(object sender, EventArgs e)
 		{
-			
+			// Checking the box asks for the LUT; without one the box goes off again.
+			if (!checkBoxLUT.Checked) return;
+			openFiles.Filter = "3D LUT | *.cube";
+			openFiles.Multiselect = false;
+			if (openFiles.ShowDialog() == DialogResult.OK)
+				lutName = openFiles.FileName;
+			else
+				checkBoxLUT.Checked = false;
 		}
 
 		private void textBoxRootDir_Click(object sender, EventArgs e)

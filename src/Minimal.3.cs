@@ -291,6 +291,150 @@ namespace Convert_V2
 			panel4.Visible = true;
 		}
 		
+		void toolStripMenuItem22_Click(object sender, System.EventArgs e) // 20x sped up
+		{
+			buttonPTS.Text = "20x spd";
+			if (checkBoxConform.Checked) labelMOS.Visible = true;
+			panel4.Visible = true;
+		}
+		
+		void toolStripMenuItem23_Click(object sender, System.EventArgs e) // 10x sped up
+		{
+			buttonPTS.Text = "10x spd";
+			if (checkBoxConform.Checked) labelMOS.Visible = true;
+			panel4.Visible = true;
+		}
+		
+		void toolStripMenuItem24_Click(object sender, System.EventArgs e) // 2/3 speed
+		{
+			buttonPTS.Text = "2/3 spd";
+			if (checkBoxConform.Checked) labelMOS.Visible = true;
+			panel4.Visible = true;
+		}
+		
+		void fpsToolStripMenuItem2_Click(object sender, System.EventArgs e)
+		{
+			buttonPTS.Text = "30 fps";
+			if (checkBoxConform.Checked) labelMOS.Visible = true;
+		}
+		
+		void fpsToolStripMenuItem8_Click(object sender, System.EventArgs e) // conform with audio
+		{
+			buttonPTS.Text = "24-25 fps";
+		}
+		
+		void fpsToolStripMenuItem9_Click(object sender, System.EventArgs e) // conform with audio
+		{
+			buttonPTS.Text = "25-24 fps";
+		}
+		
+		void fpsToolStripMenuItem10_Click(object sender, System.EventArgs e) // conform with audio
+		{
+			buttonPTS.Text = "25-30 fps";
+		}
+		
+		void fpsToolStripMenuItem11_Click(object sender, System.EventArgs e) // conform with audio
+		{
+			buttonPTS.Text = "24-30 fps";
+		}
+		
+		void fpsToolStripMenuItem12_Click(object sender, System.EventArgs e) // conform with audio
+		{
+			buttonPTS.Text = "30-25 fps";
+		}
+		
+		void fpsToolStripMenuItem13_Click(object sender, System.EventArgs e) // conform with audio
+		{
+			buttonPTS.Text = "30-24 fps";
+		}
+		
+		// output rate of a speed change, read by getArgz: 1 NTSC (23.98), 0 PAL (25), 2 the source rate
+		void buttonNTSC_Click(object sender, System.EventArgs e)
+		{
+			NTSC = 1;
+			panel4.Visible = false;
+		}
+		
+		void buttonPAL_Click(object sender, System.EventArgs e)
+		{
+			NTSC = 0;
+			panel4.Visible = false;
+		}
+		
+		void button6_Click(object sender, System.EventArgs e)
+		{
+			NTSC = 2;
+			panel4.Visible = false;
+		}
+		
+		void buttonDAR_Click(object sender, System.EventArgs e)
+		{
+			Button btm = (Button)sender;
+			//Show the context menu under the button
+			Point screenPt = btm.PointToScreen(new Point(0, btm.Height));
+			contextMenuStripDAR.Show(screenPt);
+		}
+		
+		void toolStripMenuItem18_Click(object sender, System.EventArgs e)
+		{
+			checkBoxDAR.Text = "2:1";
+			checkBoxDAR.Checked = true;
+		}
+		
+		void toolStripMenuItem13_Click(object sender, System.EventArgs e)
+		{
+			checkBoxDAR.Text = "4:3";
+			checkBoxDAR.Checked = true;
+		}
+		
+		void toolStripMenuItem14_Click(object sender, System.EventArgs e)
+		{
+			checkBoxDAR.Text = "16:9";
+			checkBoxDAR.Checked = true;
+		}
+		
+		void toolStripMenuItem15_Click(object sender, System.EventArgs e)
+		{
+			checkBoxDAR.Text = "16:10";
+			checkBoxDAR.Checked = true;
+		}
+		
+		void toolStripMenuItem16_Click(object sender, System.EventArgs e)
+		{
+			checkBoxDAR.Text = "1.85:1";
+			checkBoxDAR.Checked = true;
+		}
+		
+		void toolStripMenuItem19_Click(object sender, System.EventArgs e)
+		{
+			checkBoxDAR.Text = "2.35:1";
+			checkBoxDAR.Checked = true;
+		}
+		
+		void toolStripMenuItem9_Click(object sender, System.EventArgs e)
+		{
+			checkBoxInterlace.Text = "de-interlace";
+			checkBoxInterlace.Checked = true;
+		}
+		
+		void toolStripMenuItem10_Click(object sender, System.EventArgs e)
+		{
+			checkBoxInterlace.Text = "interlace -tff";
+			checkBoxInterlace.Checked = true;
+		}
+		
+		void toolStripMenuItem11_Click(object sender, System.EventArgs e)
+		{
+			checkBoxInterlace.Text = "interlace -bff";
+			checkBoxInterlace.Checked = true;
+		}
+		
+		void telecineToolStripMenuItem_Click(object sender, System.EventArgs e)
+		{
+			checkBoxInterlace.Text = "telecine";
+			checkBoxInterlace.Checked = true;
+		}
+		
 		void checkBoxStereo_CheckedChanged(object sender, System.EventArgs e)
 		{
 			// Stereo is forced off while conform is checked. The uncheck fires this handler again,
