@@ -111,7 +111,7 @@ namespace Convert_V2
                 OpAtom = 0;
 
                 Process process = new Process();
-                process.StartInfo.FileName = "fprobe.exe";
+                process.StartInfo.FileName = "ffprobe.exe";
                 process.StartInfo.Arguments = "-i \"" + vFileName.Replace("\"", "") + "\"";
                 process.StartInfo.UseShellExecute = false;
                 process.StartInfo.CreateNoWindow = true;

@@ -41,10 +41,10 @@ def probe(path):
 
 
 def rate(text):
-    """'30000/1001' as ffmpeg prints it: '29.97', '25'."""
+    """'30000/1001' as '29.97', '25/1' as '25.00'."""
     num, _, den = (text or "0/1").partition("/")
     value = float(num) / float(den or 1) if float(den or 1) else 0
-    return ("%.2f" % value).rstrip("0").rstrip(".")
+    return "%.2f" % value
 
 
 def clock(seconds):
@@ -53,3 +53,35 @@ def clock(seconds):
     h, rest = divmod(seconds, 3600)
     m, s = divmod(rest, 60)
     return "%02d:%02d:%05.2f" % (h, m, s)
+
+
+def describe(path):
+    """A file's facts in the layout of ffmbc and its ffprobe, as ffprobe reads them: 'WxHp' or 'WxHi',
+    'tff' for top field first, 'N.NN fps', 'Duration: hh:mm:ss.ff,', 'DAR a:b],', 'N channels',
+    'OpAtom' for an OP-Atom MXF and the timecode as 'timecode: T' and 'timecode : T'."""
+    info = probe(path)
+    fmt = info.get("format", {})
+    if not fmt:
+        return "%s: Invalid data found when processing input\n" % path
+    tags = dict(fmt.get("tags", {}))
+    lines = ["Input #0, %s, from '%s':" % (fmt.get("format_name", ""), path),
+             "  Duration: %s, start: 0.000000, bitrate: %d kb/s" % (clock(fmt.get("duration", 0)), int(fmt.get("bit_rate", 0) or 0) // 1000)]
+    for s in info.get("streams", []):
+        tags.update(s.get("tags", {}))
+    if tags.get("operational_pattern_ul", "").startswith("060e2b34.04010102.0d010201.10"):
+        lines.append("    operational pattern: OpAtom")
+    if "timecode" in tags:
+        lines += ["    timecode: %s" % tags["timecode"], "    timecode : %s" % tags["timecode"]]
+    for i, s in enumerate(info.get("streams", [])):
+        if s.get("codec_type") == "video":
+            order = s.get("field_order", "progressive")
+            scan = "p" if order in ("progressive", "unknown") else "i"
+            field = " tff," if order in ("tt", "tb") else (" bff," if order in ("bb", "bt") else "")
+            dar = s.get("display_aspect_ratio") or "%d:%d" % (s["width"], s["height"])
+            lines.append("    Stream #0.%d: Video: %s, %s, %dx%d%s,%s [PAR %s DAR %s], %s fps" % (
+                i, s.get("codec_name"), s.get("pix_fmt"), s["width"], s["height"], scan, field,
+                s.get("sample_aspect_ratio", "1:1"), dar, rate(s.get("avg_frame_rate") or s.get("r_frame_rate"))))
+        elif s.get("codec_type") == "audio":
+            lines.append("    Stream #0.%d: Audio: %s, %s Hz, %s channels, %s" % (
+                i, s.get("codec_name"), s.get("sample_rate"), s.get("channels"), s.get("sample_fmt")))
+    return "\n".join(lines) + "\n"

@@ -25,8 +25,8 @@ namespace Convert_V2.Tests
 				Forms.Click(form, "toolStripMenuItem1_Click");
 
 				Assert.Equal(2, form.listView1.Items.Count);
-				Assert.Equal("waiting | 320x240p @25 fps | 0Mb | 00:00:02.00", Row(form.listView1.Items[0]));
-				Assert.Equal("waiting | 720x576i @25 fps | 0Mb | 00:00:02.00", Row(form.listView1.Items[1]));
+				Assert.Equal("waiting | 320x240p @25.00 fps | 0Mb | 00:00:02.00", Row(form.listView1.Items[0]));
+				Assert.Equal("waiting | 720x576i @25.00 fps | 0Mb | 00:00:02.00", Row(form.listView1.Items[1]));
 				Assert.True(form.listView1.Items[0].Selected);
 				Assert.Equal("10:00:05:12", Timecode(form));
 			}
@@ -43,7 +43,7 @@ namespace Convert_V2.Tests
 				Forms.Call(form, "listView1_DragDrop", form.listView1, new DragEventArgs(data, 0, 0, 0, DragDropEffects.All, DragDropEffects.All));
 
 				Assert.Equal(new[] { Media.Interlaced }, form.listView1.Items.Cast<ListViewItem>().Select(i => i.Text));
-				Assert.Equal("waiting | 720x576i @25 fps | 0Mb | 00:00:02.00", Row(form.listView1.Items[0]));
+				Assert.Equal("waiting | 720x576i @25.00 fps | 0Mb | 00:00:02.00", Row(form.listView1.Items[0]));
 			}
 		}
 
