@@ -671,6 +671,12 @@ namespace Convert_V2
 			if (scopes.checkBoxTop.Checked) scopes.TopMost = true;
 			}
 
+		private void toolStripMenuItem8_Click(object sender, EventArgs e)
+			{
+			// The 4K crop tool keeps its frames in this window's temp folder.
+			new _4K_Crop(tmpDirRoot).Show();
+			}
+
 		private void listView1_DrawColumnHeader(object sender, DrawListViewColumnHeaderEventArgs e)
 			{
 			using (StringFormat sf = new StringFormat())

@@ -210,6 +210,7 @@ namespace Convert_V2
 			toolStripMenuItem8.ForeColor = Color.Black;
 			toolStripMenuItem8.Name = "toolStripMenuItem8";
 			toolStripMenuItem8.Text = "4K Crop Tool...";
+			toolStripMenuItem8.Click += toolStripMenuItem8_Click;
 			selectAllToolStripMenuItem.Font = new Font("Segoe UI", 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
 			selectAllToolStripMenuItem.ForeColor = Color.Black;
 			selectAllToolStripMenuItem.Name = "selectAllToolStripMenuItem";
