@@ -577,7 +577,9 @@ namespace Convert_V2
 			foreach (Process proc in AllProcesses) {
 				// Kills every process whose name contains ffmbc or ffmpeg, including ones not
 				// started by this tool.
-				if (proc.ProcessName.Contains("ffmbc") || proc.ProcessName.Contains("ffmpeg")) { proc.Kill(); }
+				// A process that ended meanwhile has no name to read any more.
+				try { if (proc.ProcessName.Contains("ffmbc") || proc.ProcessName.Contains("ffmpeg")) { proc.Kill(); } }
+				catch (InvalidOperationException) { }
 			}
 
 			bwConvert.CancelAsync();

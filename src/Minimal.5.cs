@@ -64,8 +64,12 @@ namespace Convert_V2
             //run timer
             foreach (Process proc in Process.GetProcesses())
             {
+                // A process that ended since the list was taken has no name to read any more.
+                bool running;
+                try { running = proc.ProcessName.Contains("ffmbc") || proc.ProcessName.Contains("ffmpeg"); }
+                catch (InvalidOperationException) { running = false; }
 
-                if (proc.ProcessName.Contains("ffmbc") || proc.ProcessName.Contains("ffmpeg"))
+                if (running)
                 {
                     // The clock runs only while a process whose name contains ffmbc or ffmpeg
                     // exists, whether or not this tool started it. Hours excludes whole days, so

@@ -28,7 +28,7 @@ namespace Convert_V2
 			string mxfChannelMap = "";
 			string fileExtension = Path.GetExtension(origFile).ToUpper();
 			int doVfFilter = 0;
-			string imageName = $"1%07d{fileExtension}";
+			string imageName = $"1%07d{Path.GetExtension(origFile)}";
 			string preFPS = "25";
 			string postFPS = "25";
 			string arVal = "175M";
@@ -206,7 +206,7 @@ namespace Convert_V2
 				case "H.265":
 					proc = "ffmpeg.exe";
 					string h265PixFmt = "yuv444p ";
-					addenda = $" -x265-params crf=20 -pix_fmt {h265PixFmt}";
+					addenda = $" -c:v libx265 -x265-params crf=20 -pix_fmt {h265PixFmt}";
 					movie = ".mov";
 					if (buttonOptions.Text == "hevc")
 					{
@@ -218,7 +218,7 @@ namespace Convert_V2
 					{
 						h265PixFmt = "yuv420p ";
 						movie = ".mp4";
-						addenda = $" -x265-params crf=20 -pix_fmt {h265PixFmt}";
+						addenda = $" -c:v libx265 -x265-params crf=20 -pix_fmt {h265PixFmt}";
 					}
 					break;
 				case "MPEG MXF":
@@ -229,7 +229,7 @@ namespace Convert_V2
 					proc = "ffmpeg.exe";
 					break;
 				case "DNxHD":
-					addenda = "-c:v dnxhd -b220M -pix_fmt yuv422p ";
+					addenda = "-c:v dnxhd -b 220M -pix_fmt yuv422p ";
 					movie = ".mov";
 					proc = "ffmpeg.exe";
 					break;
@@ -895,7 +895,7 @@ namespace Convert_V2
 			
 				proc = "ffmpeg.exe";
 				string hevcPixFmt = "yuv444p ";
-				string hevcParams = $" -x265-params crf=20:colorprim=bt709:transfer=bt709:colormatrix=bt709:fullrange={tail}";
+				string hevcParams = $" -c:v libx265 -x265-params crf=20:colorprim=bt709:transfer=bt709:colormatrix=bt709:fullrange={tail}";
 				movie = ".mov";
 				if (buttonOptions.Text == "hevc")
 				{
@@ -908,7 +908,7 @@ namespace Convert_V2
 				{
 					hevcPixFmt = "yuv420p ";
 					movie = ".mp4";
-					hevcParams = $" -x265-params crf=20:colorprim=bt709:transfer=bt709:colormatrix=bt709:fullrange={tail}";
+					hevcParams = $" -c:v libx265 -x265-params crf=20:colorprim=bt709:transfer=bt709:colormatrix=bt709:fullrange={tail}";
 					audioString = "-acodec aac -ab 320k -ar 48000 -strict experimental";
 				}
 				
@@ -1135,7 +1135,7 @@ namespace Convert_V2
 				}
 				if (buttonOptions.Text == "H.265")
 				{
-					argz = "-threads 8 -i \"" + origFile + "\"" + storePTS  + TimeCode + arParam + " -filter_complex \"extractplanes=y+u+v[y][u][v]; [u] scale=w=" + rezWidth + ":h=" + rezHeight + ":flags=print_info+neighbor+bitexact [us]; [v] scale=w=" + rezWidth + ":h=" + rezHeight + ":flags=print_info+neighbor+bitexact [vs]; [y][us][vs]mergeplanes=0x001020:yuv444p,format=pix_fmts=yuv444p," + sws +":flags=print_info+bicubic+full_chroma_inp+full_chroma_int:in_range=mpeg:out_range=mpeg\" -sws_dither none -q 0 -quant_mat hq -x265-params crf=20 -pix_fmt yuv420p -c:a copy -c:s copy -c:d copy -c:t copy -map 0  -y \"" + renderDir + "\\" + currFileName + ".mov\"";
+					argz = "-threads 8 -i \"" + origFile + "\"" + storePTS  + TimeCode + arParam + " -filter_complex \"extractplanes=y+u+v[y][u][v]; [u] scale=w=" + rezWidth + ":h=" + rezHeight + ":flags=print_info+neighbor+bitexact [us]; [v] scale=w=" + rezWidth + ":h=" + rezHeight + ":flags=print_info+neighbor+bitexact [vs]; [y][us][vs]mergeplanes=0x001020:yuv444p,format=pix_fmts=yuv444p," + sws +":flags=print_info+bicubic+full_chroma_inp+full_chroma_int:in_range=mpeg:out_range=mpeg\" -sws_dither none -q 0 -quant_mat hq -c:v libx265 -x265-params crf=20 -pix_fmt yuv420p -c:a copy -c:s copy -c:d copy -c:t copy -map 0  -y \"" + renderDir + "\\" + currFileName + ".mov\"";
 				}
 			}
 			

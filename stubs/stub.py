@@ -23,13 +23,29 @@ def run(tool, args):
 
 
 def ffmpeg_args(args):
-    """Translates the options of older ffmpeg builds that ffmpeg 5.1 lacks."""
-    out = []
-    for a in (unix_path(a) for a in args):
+    """Translates the options of older ffmpeg and ffmbc builds that ffmpeg 5.1 lacks."""
+    out, maps = [], []
+    args = [unix_path(a) for a in args]
+    i = 0
+    while i < len(args):
+        a = args[i]
+        i += 1
         if a == "-intra":            # intra-only MPEG-2: every frame a key frame
             out += ["-g", "1"]
-            continue
-        out.append(a.replace("mp=eq2,", ""))
+        elif a in ("-tff", "-bff"):    # field order of interlaced output
+            out += ["-top", "1" if a == "-tff" else "0"]
+        elif a == "-map_audio_channel":   # in_file:stream:channel:out_file:out_stream:out_channel
+            maps.append(args[i].split(":"))
+            i += 1
+        else:
+            if "fontfile=arial.ttf" in a:  # the Windows font, by name, from fontconfig
+                font = subprocess.run(["fc-match", "-f", "%{file}", "arial"], capture_output=True, text=True).stdout
+                a = a.replace("fontfile=arial.ttf", "fontfile=" + font)
+            out.append(a.replace("mp=eq2,", ""))
+    if maps:
+        # the listed mono streams are joined, in order, into the output's audio stream
+        inputs = "".join("[%s:%s]" % (m[0], m[1]) for m in maps)
+        out[-1:-1] = ["-filter_complex", "%samerge=inputs=%d[aout]" % (inputs, len(maps)), "-map", "0:v:0", "-map", "[aout]"]
     return out
 
 

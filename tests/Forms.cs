@@ -60,7 +60,9 @@ namespace Convert_V2.Tests
 		public static Action<Form> Reply(DialogResult result) => form =>
 		{
 			Messages.Add(Get<string>(form, "msgbox_text"));
-			Get<Button[]>(form, "buttons").First(b => b != null && b.DialogResult == result).PerformClick();
+			// on the box's own thread: the batch asks from its worker thread
+			var button = Get<Button[]>(form, "buttons").First(b => b != null && b.Text.Replace("&", "") == result.ToString());
+			form.BeginInvoke((MethodInvoker)button.PerformClick);
 		};
 
 		/// <summary>A cancel step for a file dialog.</summary>
@@ -103,6 +105,6 @@ namespace Convert_V2.Tests
 
 		/// <summary>What ffprobe reads of a file's first video stream: codec, width, height.</summary>
 		public static string Probe(string path, string entries = "codec_name,width,height") =>
-			Run("ffprobe", "-v error -select_streams v:0 -show_entries stream=" + entries + " -of csv=p=0 \"" + path + "\"").Trim();
+			Run("ffprobe", "-v error -select_streams v:0 -show_entries stream=" + entries + " -of csv=p=0 \"" + path + "\"").Split('\n')[0].Trim().TrimEnd(',');
 	}
 }
