@@ -1010,7 +1010,7 @@ namespace Convert_V2
 					// --wave. A missing WAV throws here.
 					if (new System.IO.FileInfo(renderDir + "\\" + currFileName + ".wav").Length == 0)
 					{		
-						argz = "-t avid --project  \"" +  dirPath + "\" -f " + preFPS + " -o  \"" + renderDir + "\\" + fileTitle + "\" --clip  \"" +  currFileName + "\" -y " + renderTimecode + " --tape " + textBoxPrefix.Text + essence + " \"" + renderDir + "\\" + currFileName + ".mov";
+						argz = "-t avid --project  \"" +  dirPath + "\" -f " + preFPS + " -o  \"" + renderDir + "\\" + fileTitle + "\" --clip  \"" +  currFileName + "\" -y " + renderTimecode + " --tape " + textBoxPrefix.Text + essence + " \"" + renderDir + "\\" + currFileName + ".mov\"";
 						try
 						{
 							StreamWriter sw = File.AppendText(logFileDir + "\\" + logFileName);

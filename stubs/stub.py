@@ -101,3 +101,39 @@ def describe(path):
             lines.append("    Stream #0.%d: Audio: %s, %s Hz, %s channels, %s" % (
                 i, s.get("codec_name"), s.get("sample_rate"), s.get("channels"), s.get("sample_fmt")))
     return "\n".join(lines) + "\n"
+
+
+RATES = {"23976": "24000/1001", "24": "24", "25": "25", "2997": "30000/1001", "50": "50", "5994": "60000/1001"}
+
+
+def opatom(source, output, rate, timecode, extra):
+    """Writes one OP-Atom MXF file from one stream of the source with ffmpeg."""
+    return subprocess.run(["ffmpeg", "-v", "error"] + source + extra + ["-f", "mxf_opatom", "-mxf_audio_edit_rate", rate,
+                          "-timecode", timecode, "-y", output]).returncode
+
+
+def opatom_audio(path, prefix, rate, timecode, first):
+    """One <prefix>_aN.mxf for each channel of each audio stream of a file, numbered from first."""
+    n = first
+    for s in [s for s in probe(path).get("streams", []) if s.get("codec_type") == "audio"]:
+        for c in range(int(s.get("channels", 1))):
+            opatom(["-i", path], "%s_a%d.mxf" % (prefix, n), rate, timecode,
+                   ["-map", "0:%d" % s["index"], "-af", "pan=mono|c0=c%d" % c, "-c:a", "pcm_s16le"])
+            n += 1
+    return n
+
+
+def options(args, names, usage):
+    """Reads '--name value' pairs; a name not in names prints the usage and exits non-zero."""
+    values, rest, i = {}, [], 0
+    while i < len(args):
+        if args[i] in names and i + 1 < len(args):
+            values.setdefault(args[i], []).append(unix_path(args[i + 1]))
+            i += 2
+        elif args[i].startswith("-"):
+            sys.stderr.write("Unknown option '%s'\n%s" % (args[i], usage))
+            sys.exit(1)
+        else:
+            rest.append(unix_path(args[i]))
+            i += 1
+    return values, rest

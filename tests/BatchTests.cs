@@ -12,7 +12,7 @@ namespace Convert_V2.Tests
 	public class BatchTests
 	{
 		/// <summary>320x240 at 25 fps, 0.4 s, a stereo tone, timecode 10:00:05:12.</summary>
-		static string Short => Media.Make("short.mov", "-f lavfi -i testsrc=size=320x240:rate=25 -f lavfi -i sine -t 0.4 -ac 2 -timecode 10:00:05:12 -c:v mpeg4 -c:a pcm_s16le");
+		internal static string Short => Media.Make("short.mov", "-f lavfi -i testsrc=size=320x240:rate=25 -f lavfi -i sine -t 0.4 -ac 2 -timecode 10:00:05:12 -c:v mpeg4 -c:a pcm_s16le");
 
 		/// <summary>1920x1080 at 29.97, 0.3 s, with a tone: the size and rate DNxHD 220M and 145M take.</summary>
 		static string Hd2997 => Media.Make("hd2997.mov", "-f lavfi -i testsrc=size=1920x1080:rate=30000/1001 -f lavfi -i sine -t 0.3 -c:v mpeg4 -q:v 5 -c:a pcm_s16le");
@@ -24,9 +24,9 @@ namespace Convert_V2.Tests
 		static string Uhd2997 => Media.Make("uhd2997s.mov", "-f lavfi -i testsrc=size=3840x2160:rate=30000/1001 -f lavfi -i sine -t 0.2 -c:v mpeg4 -q:v 5 -c:a pcm_s16le");
 
 		/// <summary>An MXF whose two mono tracks are separate streams.</summary>
-		static string TwoMonoMxf => Media.Make("twomono.mxf", "-f lavfi -i testsrc=size=1920x1080:rate=25 -f lavfi -i sine=frequency=440 -f lavfi -i sine=frequency=880 -t 0.4 -map 0 -map 1 -map 2 -c:v mpeg2video -b:v 20M -c:a pcm_s16le -ar 48000");
+		internal static string TwoMonoMxf => Media.Make("twomono.mxf", "-f lavfi -i testsrc=size=1920x1080:rate=25 -f lavfi -i sine=frequency=440 -f lavfi -i sine=frequency=880 -t 0.4 -map 0 -map 1 -map 2 -c:v mpeg2video -b:v 20M -c:a pcm_s16le -ar 48000");
 
-		static Minimal Window(string name, params string[] clips)
+		internal static Minimal Window(string name, params string[] clips)
 		{
 			var form = Forms.Main();
 			string dir = Path.Combine(Path.GetTempPath(), "cv2-batch", name);
@@ -38,7 +38,7 @@ namespace Convert_V2.Tests
 			return form;
 		}
 
-		static void Convert(Minimal form)
+		internal static void Convert(Minimal form)
 		{
 			form.buttonConvert.PerformClick();
 			var worker = Forms.Get<BackgroundWorker>(form, "bwConvert");
