@@ -191,6 +191,8 @@ public partial class _4K_Crop : Form
 		if (File.Exists(tmpDirRoot + "\\cropref.tif"))
 		{
 			pictureBox1.Image = Image.FromStream(new MemoryStream(File.ReadAllBytes(tmpDirRoot + "\\cropref.tif")));
+			// Mono does not repaint an auto-sized picture box when its image changes.
+			pictureBox1.Refresh();
 		}
 		panel2.Visible = false;
 	}
