@@ -173,6 +173,13 @@ namespace Convert_V2.Tests
 				Forms.Call(form, "panelVScroll_MouseDoubleClick", bar, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0));
 				Assert.Equal(0, list.Top);
 
+				// the status timer counts the clips and reads the processor load; Show Scopes opens the archive window
+				Forms.Click(form, "timerSeconds_Tick");
+				Assert.Equal("1", Forms.Get<Label>(form, "label1NumClips").Text);
+				Assert.True(double.TryParse(Forms.Get<Label>(form, "labelCPU").Text, out _));
+				Forms.Click(form, "showScopesToolStripMenuItem_Click");
+				Assert.True(Forms.Get<ArchiveOps>(form, "archives").Visible);
+
 				// a left drag on the background goes to the window manager and throws nothing
 				Forms.Call(form, "Minimal_MouseDown", form, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
 

@@ -7,7 +7,7 @@ namespace Convert_V2.Tests
 	public class StartTests
 	{
 		[Fact]
-		public void MainWindowLoadsWithLogTempFolderAndSavedOutputFolder()
+		public void MainWindowStartsWithItsFoldersAndLogAndClosesSavingItsSettings()
 		{
 			string output = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "cv2-out")).FullName;
 			Settings.Default.rootDir = output;
@@ -19,8 +19,18 @@ namespace Convert_V2.Tests
 				string log = Forms.Get<string>(form, "logFileDir") + "\\" + Forms.Get<string>(form, "logFileName");
 				Assert.StartsWith("FenriNia Convert V2", File.ReadAllText(log));
 				Assert.True(Directory.Exists(Forms.Get<string>(form, "tmpDirRoot")));
-				Assert.True(Directory.Exists(Forms.Get<string>(form, "imageTemp")));
+				string imageTemp = Forms.Get<string>(form, "imageTemp");
+				Assert.True(Directory.Exists(imageTemp));
+
+				// closing removes the temp images and saves the output folder chosen since
+				string image = Path.Combine(Directory.CreateDirectory(Path.Combine(imageTemp, "job")).FullName, "10000000.tif");
+				File.WriteAllText(image, "frame");
+				string chosen = Directory.CreateDirectory(Path.Combine(output, "chosen")).FullName;
+				Forms.Set(form, "rootDir", chosen);
 				form.Close();
+				Assert.False(File.Exists(image));
+				Settings.Default.Reload();
+				Assert.Equal(chosen, Settings.Default.rootDir);
 			}
 		}
 	}
