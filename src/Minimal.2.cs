@@ -359,27 +359,10 @@ namespace Convert_V2
 
 		void toolStripMenuItem20_Click(object sender, EventArgs e)
 			{
+			// The boxes are those of ProRes HD; only the codec and its options differ.
+			toolStripMenuItem34_Click(sender, e);
 			buttonCodec.Text = "ProRes 4K";
 			buttonOptions.Text = "4:2:2";
-			buttonQuality.Text = "hq";
-			if(op == "images")
-				{
-				textBoxAudio.Visible = true;
-				checkBoxAudio.Visible = true;
-				}
-
-			disableButtons();
-
-			checkBox4K.Enabled = true;
-			checkBoxStereo.Enabled = true;
-			checkBoxScale.Enabled = true;
-			checkBoxConform.Enabled = true;
-			button3.Enabled = true;
-			checkBoxH.Enabled = true;
-			checkBoxV.Enabled = true;
-
-			toolTip1.SetToolTip(buttonOptions, "");
-			pictureBoxReel.Visible = true;
 			}
 
 		void k444DownScaleToolStripMenuItem_Click(object sender, EventArgs e)
