@@ -880,7 +880,8 @@ namespace Convert_V2
 				}
 			doProcess("ffmpeg.exe", 1, 0, 1, 0);
 			// If the encoder wrote nothing, reading it throws and the preview stays empty.
-			try { pictureBox1.Image = Image.FromStream(new MemoryStream(File.ReadAllBytes(tmpDirRoot + "\\ref.jpg"))); }
+			// A 32-bit copy: Mono draws a 24-bit image black at its own size.
+			try { using (Image frame = Image.FromStream(new MemoryStream(File.ReadAllBytes(tmpDirRoot + "\\ref.jpg")))) pictureBox1.Image = new Bitmap(frame); }
 			catch { }
 			}
 

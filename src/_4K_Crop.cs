@@ -190,9 +190,9 @@ public partial class _4K_Crop : Form
 		doProcess();
 		if (File.Exists(tmpDirRoot + "\\cropref.tif"))
 		{
-			pictureBox1.Image = Image.FromStream(new MemoryStream(File.ReadAllBytes(tmpDirRoot + "\\cropref.tif")));
-			// Mono does not repaint an auto-sized picture box when its image changes.
-			pictureBox1.Refresh();
+			// A 32-bit copy: Mono draws a 24-bit image black at its own size.
+			using (Image frame = Image.FromStream(new MemoryStream(File.ReadAllBytes(tmpDirRoot + "\\cropref.tif"))))
+				pictureBox1.Image = new Bitmap(frame);
 		}
 		panel2.Visible = false;
 	}

@@ -50,17 +50,23 @@ namespace Convert_V2.Tests
 		[Fact]
 		public void SelectingAClipShowsItsTimecodeFramesAndPreview()
 		{
+			string wide = Media.Make("wide.mov", "-f lavfi -i testsrc=size=640x360:rate=25 -t 1 -c:v mpeg4");
 			using (var form = Forms.Main())
 			{
-				Forms.Answer(Forms.Files(Media.Timecoded, Media.Interlaced));
+				Forms.Answer(Forms.Files(Media.Timecoded, Media.Interlaced, wide));
 				Forms.Click(form, "toolStripMenuItem1_Click");
 				var picture = Forms.Get<PictureBox>(form, "pictureBox1");
 				Assert.Equal("50", form.labelDuration.Text);
 				Assert.Equal(new Size(160, 90), picture.Image.Size);
 				Color left = ((Bitmap)picture.Image).GetPixel(10, 45);
 
-				// an interlaced clip without timecode: the i label and the file's time
+				// a 16:9 clip's frame fills the 160x90 box at its own size and shows on the screen
 				form.listView1.Items[0].Selected = false;
+				form.listView1.Items[2].Selected = true;
+				Assert.True(Forms.ColoursOnScreen(picture) > 1, "the preview shows black");
+				form.listView1.Items[2].Selected = false;
+
+				// an interlaced clip without timecode: the i label and the file's time
 				form.listView1.Items[1].Selected = true;
 				var time = File.GetLastWriteTime(Media.Interlaced);
 				Assert.True(Forms.Get<Label>(form, "labelI").Visible);

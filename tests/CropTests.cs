@@ -101,6 +101,7 @@ namespace Convert_V2.Tests
 				Assert.Equal(0.4, Forms.Get<double>(crop, "frameNum"));
 
 				Forms.Click(crop, "button5_Click");
+				Assert.True(Forms.ColoursOnScreen(crop.pictureBox1) > 1, "the frame shows black after >>");
 				Forms.Click(crop, "buttonIn_Click");
 				Forms.Click(crop, "button4_Click_1");
 				Assert.Equal(10, slider.Value);

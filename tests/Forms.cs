@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -67,6 +68,23 @@ namespace Convert_V2.Tests
 
 		/// <summary>A cancel step for a file dialog.</summary>
 		public static readonly Action<Form> Cancel = form => Get<Button>(Get<CommonDialog>(form, "owner"), "cancelButton").PerformClick();
+
+		/// <summary>How many colours the screen shows over the visible part of a control, once its window
+		/// has painted: one while it stays black.</summary>
+		public static int ColoursOnScreen(Control control)
+		{
+			for (int i = 0; i < 10; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(30); }
+			var area = control.Parent.RectangleToScreen(Rectangle.Intersect(control.Bounds, control.Parent.ClientRectangle));
+			area.Inflate(-20, -20); // clear of the parent's scroll bars and of the edges
+			using (var shot = new Bitmap(area.Width, area.Height))
+			{
+				using (var g = Graphics.FromImage(shot)) g.CopyFromScreen(area.Location, Point.Empty, area.Size);
+				var colours = new HashSet<int>();
+				for (int x = 0; x < shot.Width; x += 4)
+					for (int y = 0; y < shot.Height; y += 4) colours.Add(shot.GetPixel(x, y).ToArgb());
+				return colours.Count;
+			}
+		}
 
 		/// <summary>Opens the main window as a start does.</summary>
 		public static Minimal Main()
