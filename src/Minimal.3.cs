@@ -612,12 +612,15 @@ namespace Convert_V2
 		/// </summary>
 		void bwConvert_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
 		{
-			// Turns off the cross-thread check so this worker thread can change listView1 and read
-			// other controls directly. Control updates here are not marshalled to the UI thread.
+			// Turns off the cross-thread check so this worker thread can read the controls directly.
+			// What changes them runs on the window's thread through Invoke: under Mono, drawing
+			// from two threads at once corrupts libgdiplus's memory.
 			Control.CheckForIllegalCrossThreadCalls = false;
 			while (index < this.listView1.Items.Count) {
 				origFile = this.listView1.Items[index].Text;
 
+				// Selecting the row starts the preview handler.
+				Invoke((MethodInvoker)delegate {
 				listView1.Focus();
 				listView1.SelectedIndices.Clear();
 				try
@@ -628,6 +631,7 @@ namespace Convert_V2
 				{ }
 				if (op != "images") { try { listView1.Items[index].SubItems[1].Text = "Processing"; } catch { } 
 				}
+				});
 
 				// check filename
 				string s = Path.GetFileName(origFile);
@@ -644,7 +648,7 @@ namespace Convert_V2
 				{
 					if (overwriteExistingFilesToolStripMenuItem.Checked == false)
 					{
-						if (MessageBox.Show("File exists in target directory - overwrite?", "Confirm Overwrite", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
+						if ((DialogResult)Invoke(new Func<DialogResult>(() => MessageBox.Show("File exists in target directory - overwrite?", "Confirm Overwrite", MessageBoxButtons.YesNo, MessageBoxIcon.Question))) == DialogResult.No)
 						{
 							// Answering No ends the whole batch, not just this file. Later items
 							// are not processed.
@@ -655,7 +659,7 @@ namespace Convert_V2
 
 				if (textBoxWidth.Text == "1280" && buttonCodec.Text == "DNxHD" && buttonQuality.Text == "proxy")
 				{
-					MessageBox.Show("DNxHD 720P proxy not supported...");
+					Invoke((MethodInvoker)delegate { MessageBox.Show("DNxHD 720P proxy not supported..."); });
 					return;
 				}
 				
@@ -673,6 +677,8 @@ namespace Convert_V2
 					proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
 					proc.StartInfo.RedirectStandardError = true;
 					proc.StartInfo.RedirectStandardOutput = true;
+					// The progress handlers set labelLog: on the window's thread.
+					proc.SynchronizingObject = this;
 					proc.ErrorDataReceived += new DataReceivedEventHandler(this.ErrorHandler);
 					// Both handlers are attached to ErrorDataReceived. Output from stdout is read
 					// but raises no handler here.
@@ -687,7 +693,7 @@ namespace Convert_V2
 				}
 				try
 				{
-					listView1.Items[index].SubItems[1].Text = "Done...";
+					Invoke((MethodInvoker)delegate { listView1.Items[index].SubItems[1].Text = "Done..."; });
 				}
 				catch {}
 				

@@ -827,6 +827,7 @@ namespace Convert_V2
                 proc.StartInfo.CreateNoWindow = true;
                 proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 proc.StartInfo.LoadUserProfile = true;
+                proc.SynchronizingObject = this;
                 proc.ErrorDataReceived += new DataReceivedEventHandler(ErrorHandler2);
                 proc.StartInfo.RedirectStandardError = true;
                 // Both streams are read asynchronously so the child cannot stall on a full pipe.

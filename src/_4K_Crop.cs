@@ -369,6 +369,8 @@ public partial class _4K_Crop : Form
 			process.StartInfo.CreateNoWindow = true;
 			process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
 			process.StartInfo.LoadUserProfile = true;
+			// The progress handler sets labelLog: on the window's thread.
+			process.SynchronizingObject = this;
 			process.ErrorDataReceived += ErrorHandler;
 			process.StartInfo.RedirectStandardError = true;
 			process.Start();
@@ -385,8 +387,8 @@ public partial class _4K_Crop : Form
 
 	private void ErrorHandler(object sendingProcess, DataReceivedEventArgs outLine)
 	{
-		// This runs off the UI thread for each stderr line of the render. The check is turned off
-		// so labelLog can be set from here.
+		// This runs for each stderr line of the render, on the window's thread (the process's
+		// SynchronizingObject).
 		Control.CheckForIllegalCrossThreadCalls = false;
 		string text = "";
 		if (outLine.Data != null)

@@ -139,8 +139,7 @@ namespace Convert_V2.Tests
 				Forms.Click(form, "toolStripMenuItem1_Click");
 				Forms.Call(form, "listView1_MouseDoubleClick", form.listView1, new MouseEventArgs(MouseButtons.Left, 2, 10, 10, 0));
 				System.Threading.Thread.Sleep(1500);
-				string players = Media.Run("pgrep", "-af mpv");
-				Media.Run("pkill", "-f \"mpv .*tc.mov\"");
+				string players = Media.EndPlayers("mpv");
 				Assert.Contains("--loop=inf", players);
 				Assert.Contains(Media.Timecoded, players);
 			}

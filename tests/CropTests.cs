@@ -187,8 +187,7 @@ namespace Convert_V2.Tests
 				var crop = Loaded(main, Uhd);
 				Forms.Click(crop, "button1_Click");
 				Thread.Sleep(1500);
-				string players = Media.Run("pgrep", "-af ffplay");
-				Media.Run("pkill", "-f \"ffplay .*uhd.mov\"");
+				string players = Media.EndPlayers("ffplay");
 				Assert.Contains("crop=1920:1080:0:0", players);
 				crop.Close();
 			}

@@ -61,7 +61,7 @@ namespace Convert_V2.Tests
 		public static Action<Form> Reply(DialogResult result) => form =>
 		{
 			Messages.Add(Get<string>(form, "msgbox_text"));
-			// on the box's own thread: the batch asks from its worker thread
+			// through the box's own message loop, once this step has returned
 			var button = Get<Button[]>(form, "buttons").First(b => b != null && b.Text.Replace("&", "") == result.ToString());
 			form.BeginInvoke((MethodInvoker)button.PerformClick);
 		};
@@ -119,6 +119,18 @@ namespace Convert_V2.Tests
 			string output = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
 			p.WaitForExit();
 			return output;
+		}
+
+		/// <summary>Ends the players this test process started that run the tool; gives their command lines.</summary>
+		public static string EndPlayers(string tool)
+		{
+			string found = "";
+			foreach (string line in Run("ps", "-o pid=,args= --ppid " + Process.GetCurrentProcess().Id).Split('\n').Where(l => l.Contains(tool + " ")))
+			{
+				Process.GetProcessById(int.Parse(line.Trim().Split(' ')[0])).Kill();
+				found += line + "\n";
+			}
+			return found;
 		}
 
 		/// <summary>What ffprobe reads of a file's first video stream: codec, width, height.</summary>
