@@ -96,7 +96,10 @@ namespace Convert_V2
                     }
                 }
             }
-            catch { }
+            catch (System.Exception ex)
+            {
+                MessageBox.Show(ex.ToString());
+            }
 
             return duration;
         }
@@ -105,10 +108,11 @@ namespace Convert_V2
         {
             try
             {
-                // These are reset on every call, unlike audio, duration and mxfFrameRate, which
-                // keep their earlier values when not found.
+                // These are reset on every call, unlike audio and duration, which keep their
+                // earlier values when not found.
                 mpeg = 0;
                 OpAtom = 0;
+                mxfFrameRate = null;
 
                 Process process = new Process();
                 process.StartInfo.FileName = "ffprobe.exe";
@@ -226,8 +230,7 @@ namespace Convert_V2
                         }
 
                         // Any rate not listed above falls back to "24" only when nothing was set
-                        // earlier. A value left over from an earlier call or an earlier "fps"
-                        // token is kept.
+                        // earlier in this output. A value from an earlier "fps" token is kept.
                         if (mxfFrameRate == null)
                         {
                             mxfFrameRate = "24";
@@ -235,7 +238,10 @@ namespace Convert_V2
                     }
                 }
             }
-            catch { }
+            catch (System.Exception ex)
+            {
+                MessageBox.Show(ex.ToString());
+            }
 
             // Fields come back space-separated in this fixed order. Values that were never set
             // come out as empty gaps, so callers splitting on spaces see shifted positions.

@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Windows.Forms;
 using Xunit;
 
 namespace Convert_V2.Tests
@@ -32,6 +34,15 @@ namespace Convert_V2.Tests
 			Assert.Equal("0 59.94 5994 1280x720 0 00:00:01  0", new v_probe().check4Interlace(Hd720));
 			// progressive 1080 at 25 with stereo audio
 			Assert.Equal("0 25.00 25 1920x1080 0 00:00:03 2 0", new v_probe().check4Interlace(Progressive));
+
+			// a probe that cannot start is shown, not read as a progressive 1080 clip
+			string path = Environment.GetEnvironmentVariable("PATH");
+			Forms.Messages.Clear();
+			Forms.Answer(Forms.Reply(DialogResult.OK));
+			Environment.SetEnvironmentVariable("PATH", Media.Dir);
+			try { new v_probe().check4Interlace(Progressive); }
+			finally { Environment.SetEnvironmentVariable("PATH", path); }
+			Assert.Single(Forms.Messages);
 		}
 	}
 }
