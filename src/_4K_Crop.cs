@@ -112,21 +112,24 @@ public partial class _4K_Crop : Form
 		labelMarkIn.Text = "0";
 		labelMarkOut.Text = "0";
 		checkBoxTrim.Checked = false;
+		frameNum = 0.0;
 		string[] array;
+		string dropped;
 		try
 		{
 			array = (string[])e.Data.GetData(DataFormats.FileDrop, autoConvert: false);
 			// Only the first dropped file is used. A drop without file data returns here.
-			origFile = array[0];
+			dropped = array[0];
 		}
 		catch
 		{
 			return;
 		}
-		string text = Path.GetExtension(origFile).ToUpper();
-		// Any other extension leaves the previous preview and frame data in place.
+		string text = Path.GetExtension(dropped).ToUpper();
+		// Any other extension leaves the previous clip, preview and frame data in place.
 		if (text == ".MTS" || text == ".MOV" || text == ".M2V" || text == ".MP4" || text == ".M2T" || text == ".M2TS" || text == ".MXF" || text == ".WMV" || text == ".MPG" || text == ".M4V" || text == ".AVI")
 		{
+			origFile = dropped;
 			labelFilename.Text = origFile;
 			paintPicture();
 			getInfo();
@@ -178,8 +181,11 @@ public partial class _4K_Crop : Form
 		{
 			// This frees the previous frame's bitmap before a new one is loaded.
 			pictureBox1.Image.Dispose();
+			pictureBox1.Image = null;
 		}
 		pictureBox1.Invalidate();
+		// A frame left by an earlier run is not shown for this one.
+		File.Delete(tmpDirRoot + "\\cropref.tif");
 		// -ss placed before -i seeks the input to frameNum seconds before one frame is grabbed.
 		argz = "-threads 8 -ss " + text + " -i \"" + origFile + "\" -s 1920x1080 -vframes 1 -pix_fmt rgb24  -y \"" + tmpDirRoot + "\\cropref.tif\"";
 		if (checkBoxAspect.Checked)
@@ -214,8 +220,11 @@ public partial class _4K_Crop : Form
 			error = process.StandardError.ReadToEnd();
 			process.Close();
 		}
-		catch
+		catch (Exception ex)
 		{
+			// The failure is shown, and getInfo finds no output of an earlier run to read.
+			error = "";
+			MessageBox.Show(ex.ToString());
 		}
 	}
 
@@ -380,8 +389,9 @@ public partial class _4K_Crop : Form
 			process.WaitForExit();
 			process.Close();
 		}
-		catch
+		catch (Exception ex)
 		{
+			Invoke((MethodInvoker)delegate { MessageBox.Show(ex.ToString()); });
 		}
 	}
 
@@ -594,6 +604,7 @@ public partial class _4K_Crop : Form
 		labelMarkIn.Text = "0";
 		labelMarkOut.Text = "0";
 		checkBoxTrim.Checked = false;
+		frameNum = 0.0;
 		openFiles.Filter = "Video files | *.mts;*.mov;*.m2t;*.m2ts;*.mp4;*.avi;*.mxf;| All Files | *.*";
 		openFiles.Multiselect = false;
 		if (openFiles.ShowDialog() == DialogResult.OK)

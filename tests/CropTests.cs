@@ -83,6 +83,21 @@ namespace Convert_V2.Tests
 				Forms.Call(crop, "_4K_Crop_DragDrop", crop, new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { Uhd }), 0, 0, 0, DragDropEffects.All, DragDropEffects.All));
 				Assert.Equal(new Size(1920, 1080), crop.pictureBox1.Image.Size);
 				Assert.Equal("50", crop.labelDur.Text);
+				// another file dropped on a loaded clip leaves the clip to render
+				Forms.Call(crop, "_4K_Crop_DragDrop", crop, new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { notes }), 0, 0, 0, DragDropEffects.All, DragDropEffects.All));
+				Assert.Equal(Uhd, Forms.Get<string>(crop, "origFile"));
+				crop.Close();
+
+				// a clip ffmpeg cannot be started for shows why and loads nothing
+				string path = System.Environment.GetEnvironmentVariable("PATH");
+				crop = Open(main);
+				Forms.Messages.Clear();
+				Forms.Answer(Forms.Files(Uhd), Forms.Reply(DialogResult.OK));
+				System.Environment.SetEnvironmentVariable("PATH", Media.Dir);
+				try { Forms.Click(crop, "toolStripMenuItem2_Click"); }
+				finally { System.Environment.SetEnvironmentVariable("PATH", path); }
+				Assert.Single(Forms.Messages);
+				Assert.Null(crop.pictureBox1.Image);
 				crop.Close();
 			}
 		}
