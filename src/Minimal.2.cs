@@ -45,17 +45,22 @@ namespace Convert_V2
 			{
 			int buffer = 10;
 
-			// A wheel notch is ±120. Only exactly -120 scrolls down, so any other delta moves the
-			// list up 10 pixels.
-			if (e.Delta == -120) buffer = -10;
+			// A wheel notch is ±120. Any downward delta, a notch or part of one, moves the list up
+			// 10 pixels; an upward one moves it down.
+			if (e.Delta < 0) buffer = -10;
 
 			listView1.Location = new Point(0, listView1.Location.Y + buffer);
 			}
 
 		void Minimal_Load(object sender, EventArgs e) {
 
-            // Carries user settings over from an earlier installed build.
-            Convert_V2.Properties.Settings.Default.Upgrade();
+            // Carries user settings over from an earlier installed build, once: the flag is saved
+            // with the settings when the window closes.
+            if (Convert_V2.Properties.Settings.Default.UpgradeRequired)
+                {
+                Convert_V2.Properties.Settings.Default.Upgrade();
+                Convert_V2.Properties.Settings.Default.UpgradeRequired = false;
+                }
 
 			ver = "v 2.1.10";
 			scopes.labelVersion.Text = ver;
@@ -500,6 +505,8 @@ namespace Convert_V2
 			filePath = openFiles.FileName;
 
 			listView1.Clear();
+			// The new list grows from the panel's height again.
+			listView1.Height = panel1.Height;
 			setListView(listViewMode);
 			}
 
@@ -561,10 +568,9 @@ namespace Convert_V2
 			
 			if (listOp == 1)
 				{
-				// Each image job gets its own timestamped folder under imgTmp. imageTemp is
-				// appended to, so a second image job nests inside the first job's folder.
+				// Each image job gets its own timestamped folder under imgTmp.
 				jobID = DateTime.Now.ToString("yyyyMMddHHmmss");
-				imageTemp = imageTemp + "\\" + jobID;
+				imageTemp = bootDrive + "imgTmp\\" + jobID;
 				try { Directory.CreateDirectory(imageTemp); }
 				catch (Exception ex) { MessageBox.Show(ex.ToString()); }
 
@@ -587,9 +593,9 @@ namespace Convert_V2
 					{
 					String symbolFile = imageTemp + "\\" + number + ext;
 					origFile = item;
-					// Each frame is linked, not copied, into the job folder. The call's return
-					// value is ignored.
-					CreateSymbolicLink(symbolFile, origFile, 0);
+					// Each frame is linked into the job folder; where no link can be made (Windows
+					// needs a privilege for it), it is copied.
+					if (!CreateSymbolicLink(symbolFile, origFile, 0)) File.Copy(origFile, symbolFile, true);
 					listView1.Items.Add(origFile, 1);
 					FileInfo file = new FileInfo(origFile);
 					// File size is shown in whole kilobytes, rounded down, e.g. 1535 bytes gives
@@ -663,11 +669,14 @@ namespace Convert_V2
 		private void listView1_DrawColumnHeader(object sender, DrawListViewColumnHeaderEventArgs e)
 			{
 			using (StringFormat sf = new StringFormat())
+			using (Brush backBrush = new SolidBrush(Color.FromArgb(28, 28, 28)))
+			using (Pen border = new Pen(Color.Black, 1))
+			using (Font font = new Font("Segoe UI", 7))
+			using (Brush textBrush = new SolidBrush(Color.Silver))
 				{
-				Brush backBrush = new SolidBrush(Color.FromArgb(28, 28, 28));
 				e.Graphics.FillRectangle(backBrush, e.Bounds);
-				e.Graphics.DrawRectangle(new Pen(new SolidBrush(Color.Black), 1), e.Bounds.X, e.Bounds.Y, e.Bounds.Width - 1, e.Bounds.Height - 1);
-				e.Graphics.DrawString(e.Header.Text, new Font("Segoe UI", 7), new SolidBrush(Color.Silver), e.Bounds.X + 2, 8);
+				e.Graphics.DrawRectangle(border, e.Bounds.X, e.Bounds.Y, e.Bounds.Width - 1, e.Bounds.Height - 1);
+				e.Graphics.DrawString(e.Header.Text, font, textBrush, e.Bounds.X + 2, 8);
 				}
 			}
 
@@ -705,12 +714,12 @@ namespace Convert_V2
 
 			String ext = Path.GetExtension(origFile).ToUpper();
 
-			// A missing file is removed from the list, but processing still goes on with that
-			// path.
+			// A missing file is removed from the list, and nothing more is done with its path.
 			if (!File.Exists(origFile))
 				{
 				MessageBox.Show("File not found - removing...");
 				listView1.Items[index].Remove();
+				return;
 				}
 
 			if (ext.ToUpper() == ".TIF")
@@ -909,7 +918,13 @@ namespace Convert_V2
 					compiler.WaitForExit();
 				compiler.Close();
 				}
-			catch { }
+			catch (Exception ex)
+				{
+				// Nothing of an earlier run is left to be read as this one's output.
+				error = "";
+				probeOutput = "";
+				MessageBox.Show(ex.ToString());
+				}
 			probeError = error;
 			}
 

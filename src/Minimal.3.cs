@@ -531,6 +531,13 @@ namespace Convert_V2
 			fileListBoxcount = this.listView1.Items.Count;
 			index = 0;
 			setRenderDir();
+			// An output folder that could not be made stops the batch before it starts.
+			if (!Directory.Exists(renderDir))
+			{
+				labelConvertStatus.Visible = false;
+				buttonConvert.Text = "batch process";
+				return;
+			}
 
 			if (op == "images") 
 			{
@@ -553,8 +560,8 @@ namespace Convert_V2
 				{
 					try
 					{
-						// If creation fails, the message is shown but renderDir keeps the bad
-						// path. The conversion still continues.
+						// If creation fails, the message is shown and doConvert does not start
+						// the batch.
 						Directory.CreateDirectory(this.renderDir);
 					}
 					catch (Exception)
@@ -577,9 +584,11 @@ namespace Convert_V2
 			foreach (Process proc in AllProcesses) {
 				// Kills every process whose name contains ffmbc or ffmpeg, including ones not
 				// started by this tool.
-				// A process that ended meanwhile has no name to read any more.
+				// A process that ended meanwhile has no name to read any more, and one of another
+				// user's may refuse to be killed: both are passed over.
 				try { if (proc.ProcessName.Contains("ffmbc") || proc.ProcessName.Contains("ffmpeg")) { proc.Kill(); } }
 				catch (InvalidOperationException) { }
+				catch (Win32Exception) { }
 			}
 
 			bwConvert.CancelAsync();
@@ -679,10 +688,9 @@ namespace Convert_V2
 					proc.StartInfo.RedirectStandardOutput = true;
 					// The progress handlers set labelLog: on the window's thread.
 					proc.SynchronizingObject = this;
+					// One handler a stream: stderr's lines go to ErrorHandler, stdout's to ErrorHandler2.
 					proc.ErrorDataReceived += new DataReceivedEventHandler(this.ErrorHandler);
-					// Both handlers are attached to ErrorDataReceived. Output from stdout is read
-					// but raises no handler here.
-					proc.ErrorDataReceived += new DataReceivedEventHandler(this.ErrorHandler2);
+					proc.OutputDataReceived += new DataReceivedEventHandler(this.ErrorHandler2);
 					proc.Start();
 					// Both streams are redirected, so both must be read asynchronously before
 					// WaitForExit. Otherwise a full pipe buffer can stall the encoder.

@@ -97,7 +97,10 @@ namespace Convert_V2
             //if no timecode checked, then set to 00:00:00:00
             if (checkBoxTC.Checked == true)
             {
-                // With the box ticked, no probe runs and the clip gets a zero start time.
+                // With the box ticked, no timecode probe runs and the clip gets a zero start time;
+                // its size, rate, duration and file size are still read.
+                listViewInfo();
+                noTC();
                 hours = "00";
                 minutes = "00";
                 seconds = "00";
@@ -464,8 +467,8 @@ namespace Convert_V2
                 {
                     // Nothing is written when ref.jpg is absent, even after the user has chosen a
                     // name.
-                    Bitmap sBit = (Bitmap)Image.FromStream(new MemoryStream(File.ReadAllBytes(tmpDirRoot + "\\ref.jpg")), true);
-                    sBit.Save(outSave.FileName, System.Drawing.Imaging.ImageFormat.Tiff);
+                    using (Bitmap sBit = (Bitmap)Image.FromStream(new MemoryStream(File.ReadAllBytes(tmpDirRoot + "\\ref.jpg")), true))
+                        sBit.Save(outSave.FileName, System.Drawing.Imaging.ImageFormat.Tiff);
                 }
             }
         }
@@ -897,8 +900,8 @@ namespace Convert_V2
                             labelLog.Text = FRAMES + "    " + fps;
                         }
                     }
-                    catch { }
-                    labelLog.Text = FRAMES + "    " + fps;
+                    // A line without the error figure shows the frame and the rate alone.
+                    catch { labelLog.Text = FRAMES + "    " + fps; }
                 }
             }
 
@@ -991,6 +994,7 @@ namespace Convert_V2
         private void clearListToolStripMenuItem_Click(object sender, EventArgs e)
         {
             listView1.Items.Clear();
+            listView1.Height = panel1.Height;
             pictureBox1.Image = null;
         }
 
@@ -1076,8 +1080,8 @@ namespace Convert_V2
                             labelLog.Text = FRAMES + "    " + fps;
                         }
                     }
-                    catch { }
-                    labelLog.Text = FRAMES + "    " + fps;
+                    // A line without the error figure shows the frame and the rate alone.
+                    catch { labelLog.Text = FRAMES + "    " + fps; }
                 }
             }
 

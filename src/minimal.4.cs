@@ -152,6 +152,7 @@ namespace Convert_V2
 						
 						if (checkBoxConform.Checked || checkBoxStereo.Text == "No Audio") audioString = " -an";
 						bitrate = "-b:v 40M -profile:v main -level 4.1";
+						addenda = $" -vcodec libx264 -pix_fmt yuv420p {bitrate}";
 						movie = ".m2ts";
 					}
 					if (buttonOptions.Text == "Vimeo")
@@ -426,13 +427,12 @@ namespace Convert_V2
 			vfFilters = vfFilters + "colormatrix=bt709:bt601";
 			}
 
-			// The LUT filter is blanked when the file is missing or the box is unchecked. If the
-			// box is checked but the file is missing, a comma or an empty -vf entry is still
-			// added.
+			// The LUT filter is blanked when the file is missing or the box is unchecked, and a
+			// blank one adds no -vf entry.
 			LUT = "lut3d=file=\"" + lutName + "\"";
 			if (!File.Exists(lutName) || checkBoxLUT.Checked == false) LUT = "";
 			
-			if (checkBoxLUT.Checked)
+			if (LUT != "")
 			{
 				if (doVfFilter == 0)
 				{ 
@@ -649,7 +649,8 @@ namespace Convert_V2
 			
 			// For an image sequence the input becomes the numbered frames in imageTemp. The
 			// pattern 1%07d expects names such as 10000001.ext. The frame rate comes from the PTS
-			// button and defaults to 23.98.
+			// button and defaults to 23.98; the frames are read at it (-framerate, before the
+			// input) and written at it.
 			if (op == "images")
 			{
 				imageFPS = "23.98 ";
@@ -686,10 +687,11 @@ namespace Convert_V2
 
 			// With an external audio file, a second input is added and arParam is not included in
 			// the head.
-			argzHead = "-threads 8 -i \"" + origFile + "\""  + storePTS + TimeCode + arParam + vfFilters;
+			string inputRate = op == "images" ? " -framerate " + imageFPS : "";
+			argzHead = "-threads 8" + inputRate + " -i \"" + origFile + "\""  + storePTS + TimeCode + arParam + vfFilters;
 			if (checkBoxAudio.Checked)
 			{
-				argzHead = "-threads 8 -i \"" + origFile + "\" -i \"" + textBoxAudio.Text + "\"" + TimeCode + storePTS + vfFilters;
+				argzHead = "-threads 8" + inputRate + " -i \"" + origFile + "\" -i \"" + textBoxAudio.Text + "\"" + TimeCode + storePTS + vfFilters;
 			}
 
 			// Only the H.264 branch reads bitrate. For BluRay it sets a 40M main-profile level 4.1
@@ -787,7 +789,7 @@ namespace Convert_V2
 				{
 					argz = argzHead + resizeVals + channelMap + mxfChannelMap + " -vcodec prores -profile hq -pix_fmt yuv444p10le " + audioString + " -y \"" +  renderDir + "\\" + currFileName + ".mov\"";
 				}
-				if (buttonQuality.Text == "hq" && buttonOptions.Text == "4:2:2")
+				if (buttonQuality.Text == "hq" && (buttonOptions.Text == "4:2:2" || buttonOptions.Text == "full" || buttonOptions.Text == "1/2"))
 				{
 					argz = argzHead + resizeVals + channelMap + mxfChannelMap + " -vcodec prores -profile hq -pix_fmt yuv422p10le " + audioString + " -y \"" +  renderDir + "\\" + currFileName + ".mov\"";
 				}
@@ -1006,9 +1008,9 @@ namespace Convert_V2
 					{}
 					doRetProcess("ffmpeg.exe", 1);
 					
-					// An empty WAV means the source had no audio, so the wrap is done without
-					// --wave. A missing WAV throws here.
-					if (new System.IO.FileInfo(renderDir + "\\" + currFileName + ".wav").Length == 0)
+					// A missing or empty WAV means the source had no audio, so the wrap is done
+					// without --wave.
+					if (!File.Exists(renderDir + "\\" + currFileName + ".wav") || new System.IO.FileInfo(renderDir + "\\" + currFileName + ".wav").Length == 0)
 					{		
 						argz = "-t avid --project  \"" +  dirPath + "\" -f " + preFPS + " -o  \"" + renderDir + "\\" + fileTitle + "\" --clip  \"" +  currFileName + "\" -y " + renderTimecode + " --tape " + textBoxPrefix.Text + essence + " \"" + renderDir + "\\" + currFileName + ".mov\"";
 						try
@@ -1119,23 +1121,23 @@ namespace Convert_V2
 				// full-chroma bicubic, so chroma is not resampled twice at low resolution.
 				if (buttonOptions.Text == "ProRes")
 				{
-					argz = $"-threads 8 -i \"{origFile}\"{storePTS}{TimeCode}{arParam} -filter_complex \"extractplanes=y+u+v[y][u][v]; [u] scale=w={rezWidth}:h={rezHeight}:flags=print_info+neighbor+bitexact{inout} [us]; [v] scale=w={rezWidth}:h={rezHeight}:flags=print_info+neighbor+bitexact{inout} [vs]; [y][us][vs]mergeplanes=0x001020:yuv444p,format=pix_fmts=yuv444p10le,{sws}:flags=print_info+bicubic+full_chroma_inp+full_chroma_int{inout}\" -sws_dither none -q 0 -quant_mat hq -c:v prores_ks -profile:v 4 -c:a copy -c:s copy -c:d copy -c:t copy -map 0  -y \"{renderDir}\\{currFileName}.mov\"";
+					argz = $"-threads 8{inputRate} -i \"{origFile}\"{storePTS}{TimeCode}{arParam} -filter_complex \"extractplanes=y+u+v[y][u][v]; [u] scale=w={rezWidth}:h={rezHeight}:flags=print_info+neighbor+bitexact{inout} [us]; [v] scale=w={rezWidth}:h={rezHeight}:flags=print_info+neighbor+bitexact{inout} [vs]; [y][us][vs]mergeplanes=0x001020:yuv444p,format=pix_fmts=yuv444p10le,{sws}:flags=print_info+bicubic+full_chroma_inp+full_chroma_int{inout}\" -sws_dither none -q 0 -quant_mat hq -c:v prores_ks -profile:v 4 -c:a copy -c:s copy -c:d copy -c:t copy -map 0  -y \"{renderDir}\\{currFileName}.mov\"";
 				}
 				if (buttonOptions.Text == "MJPEG")
 				{
-					argz = $"-threads 8 -i \"{origFile}\"{storePTS}{TimeCode}{arParam} -filter_complex \"extractplanes=y+u+v[y][u][v]; [u] scale=w={rezWidth}:h={rezHeight}:flags=print_info+neighbor+bitexact{inout} [us]; [v] scale=w={rezWidth}:h={rezHeight}:flags=print_info+neighbor+bitexact{inout} [vs]; [y][us][vs]mergeplanes=0x001020:yuv444p,format=pix_fmts=yuv444p10le,{sws}:flags=print_info+bicubic+full_chroma_inp+full_chroma_int{inout}\" -sws_dither none -q 0 -quant_mat hq -c:v ljpeg -pix_fmt yuvj444p -c:a copy -c:s copy -c:d copy -c:t copy -map 0  -y \"{renderDir}\\{currFileName}.mov\"";	
+					argz = $"-threads 8{inputRate} -i \"{origFile}\"{storePTS}{TimeCode}{arParam} -filter_complex \"extractplanes=y+u+v[y][u][v]; [u] scale=w={rezWidth}:h={rezHeight}:flags=print_info+neighbor+bitexact{inout} [us]; [v] scale=w={rezWidth}:h={rezHeight}:flags=print_info+neighbor+bitexact{inout} [vs]; [y][us][vs]mergeplanes=0x001020:yuv444p,format=pix_fmts=yuv444p10le,{sws}:flags=print_info+bicubic+full_chroma_inp+full_chroma_int{inout}\" -sws_dither none -q 0 -quant_mat hq -c:v ljpeg -pix_fmt yuvj444p -c:a copy -c:s copy -c:d copy -c:t copy -map 0  -y \"{renderDir}\\{currFileName}.mov\"";	
 				}
 				if (buttonOptions.Text == "DNxHD" && buttonQuality.Text == "4:2:2")
 				{
-					argz = $"-threads 8 -i \"{origFile}\"{storePTS}{TimeCode}{arParam} -filter_complex \"extractplanes=y+u+v[y][u][v]; [u] scale=w={rezWidth}:h={rezHeight}:flags=print_info+neighbor+bitexact{inout} [us]; [v] scale=w={rezWidth}:h={rezHeight}:flags=print_info+neighbor+bitexact{inout} [vs]; [y][us][vs]mergeplanes=0x001020:yuv444p,format=pix_fmts=yuv444p10le,{sws}:flags=print_info+bicubic+full_chroma_inp+full_chroma_int{inout}\" -sws_dither none -q 0 -quant_mat hq -s 1920x1080 -c:v dnxhd -b:v 220M -pix_fmt yuv422p -c:a copy -c:s copy -c:d copy -c:t copy -map 0  -y \"{renderDir}\\{currFileName}.mov\"";
+					argz = $"-threads 8{inputRate} -i \"{origFile}\"{storePTS}{TimeCode}{arParam} -filter_complex \"extractplanes=y+u+v[y][u][v]; [u] scale=w={rezWidth}:h={rezHeight}:flags=print_info+neighbor+bitexact{inout} [us]; [v] scale=w={rezWidth}:h={rezHeight}:flags=print_info+neighbor+bitexact{inout} [vs]; [y][us][vs]mergeplanes=0x001020:yuv444p,format=pix_fmts=yuv444p10le,{sws}:flags=print_info+bicubic+full_chroma_inp+full_chroma_int{inout}\" -sws_dither none -q 0 -quant_mat hq -s 1920x1080 -c:v dnxhd -b:v 220M -pix_fmt yuv422p -c:a copy -c:s copy -c:d copy -c:t copy -map 0  -y \"{renderDir}\\{currFileName}.mov\"";
 				}
 				if (buttonOptions.Text == "DNxHD" && buttonQuality.Text == "proxy")
 				{
-					argz = $"-threads 8 -i \"{origFile}\"{storePTS}{TimeCode} -s 1920x1080 {arParam} -c:v dnxhd -b:v 145M -pix_fmt yuv422p -c:a copy -strict experimental -y \"{renderDir}\\{currFileName}.mov\"";
+					argz = $"-threads 8{inputRate} -i \"{origFile}\"{storePTS}{TimeCode} -s 1920x1080 {arParam} -c:v dnxhd -b:v 145M -pix_fmt yuv422p -c:a copy -strict experimental -y \"{renderDir}\\{currFileName}.mov\"";
 				}
 				if (buttonOptions.Text == "H.265")
 				{
-					argz = "-threads 8 -i \"" + origFile + "\"" + storePTS  + TimeCode + arParam + " -filter_complex \"extractplanes=y+u+v[y][u][v]; [u] scale=w=" + rezWidth + ":h=" + rezHeight + ":flags=print_info+neighbor+bitexact [us]; [v] scale=w=" + rezWidth + ":h=" + rezHeight + ":flags=print_info+neighbor+bitexact [vs]; [y][us][vs]mergeplanes=0x001020:yuv444p,format=pix_fmts=yuv444p," + sws +":flags=print_info+bicubic+full_chroma_inp+full_chroma_int:in_range=mpeg:out_range=mpeg\" -sws_dither none -q 0 -quant_mat hq -c:v libx265 -x265-params crf=20 -pix_fmt yuv420p -c:a copy -c:s copy -c:d copy -c:t copy -map 0  -y \"" + renderDir + "\\" + currFileName + ".mov\"";
+					argz = "-threads 8" + inputRate + " -i \"" + origFile + "\"" + storePTS  + TimeCode + arParam + " -filter_complex \"extractplanes=y+u+v[y][u][v]; [u] scale=w=" + rezWidth + ":h=" + rezHeight + ":flags=print_info+neighbor+bitexact [us]; [v] scale=w=" + rezWidth + ":h=" + rezHeight + ":flags=print_info+neighbor+bitexact [vs]; [y][us][vs]mergeplanes=0x001020:yuv444p,format=pix_fmts=yuv444p," + sws +":flags=print_info+bicubic+full_chroma_inp+full_chroma_int:in_range=mpeg:out_range=mpeg\" -sws_dither none -q 0 -quant_mat hq -c:v libx265 -x265-params crf=20 -pix_fmt yuv420p -c:a copy -c:s copy -c:d copy -c:t copy -map 0  -y \"" + renderDir + "\\" + currFileName + ".mov\"";
 				}
 			}
 			

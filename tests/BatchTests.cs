@@ -233,9 +233,10 @@ namespace Convert_V2.Tests
 				Forms.Get<TextBox>(form, "textBoxPrefix").Text = "REEL1";
 				Forms.Answer(Forms.Files(Path.Combine(dir, "s001.tif")));
 				Forms.Click(form, "importImageSequenceToolStripMenuItem_Click");
-				Forms.Click(form, "toolStripMenuItem3_Click");
+				// every frame once, at the rate chosen
+				Forms.Click(form, "toolStripMenuItem5_Click");
 				Forms.Click(form, "toolStripMenuItem34_Click");
-				Assert.Equal("prores,25/1,12", Output(form, "s001.mov", "codec_name,r_frame_rate,nb_frames"));
+				Assert.Equal("prores,50/1,12", Output(form, "s001.mov", "codec_name,r_frame_rate,nb_frames"));
 
 
 				Forms.Answer(Forms.Files(wav));
@@ -314,6 +315,16 @@ namespace Convert_V2.Tests
 				form.textBoxRootDir.Text = output;
 				Convert(form);
 				Assert.True(File.Exists(Path.Combine(output, "REEL2", "short.mov")));
+
+				// a reel whose folder cannot be made (a file has its name) stops the batch
+				File.WriteAllText(Path.Combine(output, "REEL3"), "");
+				reel.Text = "REEL3";
+				Forms.Messages.Clear();
+				Forms.Answer(Forms.Reply(DialogResult.OK));
+				form.buttonConvert.PerformClick();
+				Assert.Equal(new[] { "reelname characters not supported - please change to continue" }, Forms.Messages);
+				Assert.False(Forms.Get<BackgroundWorker>(form, "bwConvert").IsBusy);
+				Assert.Equal("batch process", form.buttonConvert.Text);
 			}
 		}
 

@@ -44,6 +44,12 @@ namespace Convert_V2.Tests
 
 				Assert.Equal(new[] { Media.Interlaced }, form.listView1.Items.Cast<ListViewItem>().Select(i => i.Text));
 				Assert.Equal("waiting | 720x576i @25.00 fps | 0Mb | 00:00:02.00", Row(form.listView1.Items[0]));
+
+				// with the no-timecode box ticked a dropped clip still gets its own facts
+				Forms.Get<CheckBox>(form, "checkBoxTC").Checked = true;
+				data = new DataObject(DataFormats.FileDrop, new[] { Media.Timecoded });
+				Forms.Call(form, "listView1_DragDrop", form.listView1, new DragEventArgs(data, 0, 0, 0, DragDropEffects.All, DragDropEffects.All));
+				Assert.Equal("waiting | 320x240p @25.00 fps | 0Mb | 00:00:02.00", Row(form.listView1.Items[1]));
 			}
 		}
 
@@ -110,6 +116,15 @@ namespace Convert_V2.Tests
 				Forms.Click(form, "textBoxAudio_Click");
 				Assert.Equal(wav, Forms.Get<TextBox>(form, "textBoxAudio").Text);
 				Assert.True(Forms.Get<CheckBox>(form, "checkBoxAudio").Checked);
+
+				// a frame whose file is gone is taken off the list when its row is selected
+				File.Delete(Path.Combine(dir, "f005.tif"));
+				Forms.Messages.Clear();
+				Forms.Answer(Forms.Reply(DialogResult.OK));
+				form.listView1.Items[0].Selected = false;
+				form.listView1.Items[4].Selected = true;
+				Assert.Equal(new[] { "File not found - removing..." }, Forms.Messages);
+				Assert.Equal(4, form.listView1.Items.Count);
 			}
 		}
 

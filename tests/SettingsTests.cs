@@ -42,6 +42,9 @@ namespace Convert_V2.Tests
 				Forms.Get<CheckBox>(form, "checkBoxConform").Checked = true;
 				Forms.Click(form, "fpsToolStripMenuItem9_Click");
 				Assert.Contains("-r 24 -filter_complex [0:v]setpts=N/(24*TB)[v];[0:a]atempo=0.959040959[a]", Command(form));
+				// H.264 BluRay names its encoder in the conform command
+				Forms.Click(form, "toolStripMenuItem33_Click");
+				Assert.Contains("[a]  -vcodec libx264 -pix_fmt yuv420p -b:v 40M", Command(form));
 
 				Forms.Click(form, "toolStripMenuItem30_Click");
 				Assert.True(Forms.Get<Panel>(form, "panel4").Visible);

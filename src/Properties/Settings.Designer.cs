@@ -151,6 +151,21 @@ namespace Convert_V2.Properties
 
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("True")]
+        public bool UpgradeRequired
+        {
+            get
+            {
+                return ((bool)(this["UpgradeRequired"]));
+            }
+            set
+            {
+                this["UpgradeRequired"] = value;
+            }
+        }
+
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public long license
         {
