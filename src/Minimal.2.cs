@@ -595,7 +595,7 @@ namespace Convert_V2
 					origFile = item;
 					// Each frame is linked into the job folder; where no link can be made (Windows
 					// needs a privilege for it), it is copied.
-					if (!CreateSymbolicLink(symbolFile, origFile, 0)) File.Copy(origFile, symbolFile, true);
+					if (!CreateSymbolicLink(symbolFile, origFile, 0)) File.Copy(origFile, symbolFile);
 					listView1.Items.Add(origFile, 1);
 					FileInfo file = new FileInfo(origFile);
 					// File size is shown in whole kilobytes, rounded down, e.g. 1535 bytes gives
