@@ -411,9 +411,9 @@ namespace Convert_V2
             if (e.Button == MouseButtons.Left)
             {
                 ReleaseCapture();
-                // A non-client left-button-down with hit-test 2, the caption, lets the user drag
-                // the window by this panel.
-                SendMessage(Handle, WM_NCLBUTTONDOWN, 2, 0);
+                // A non-client left-button-down on the caption lets the user drag the window by
+                // this panel.
+                SendMessage(Handle, WM_NCLBUTTONDOWN, HT_CAPTION, 0);
             }
         }
 

@@ -53,16 +53,16 @@ public partial class _4K_Crop : Form
 
 	private double outTime;
 
-	private const int CS_DROPSHADOW = 131072;
+	private const int CS_DROPSHADOW = 0x20000;
 
-	public const int WM_NCLBUTTONDOWN = 161;
+	public const int WM_NCLBUTTONDOWN = 0xA1;
 
-	public const int HT_CAPTION = 2;
+	public const int HT_CAPTION = 0x2;
 
 	private Brush selectionBrush = new SolidBrush(Color.FromArgb(128, 72, 145, 220));
 
 	[DllImport("user32.dll")]
-	public static extern int SendMessage(nint hWnd, int Msg, int wParam, int lParam);
+	public static extern int SendMessage(IntPtr hWnd, int Msg, int wParam, int lParam);
 
 	[DllImport("user32.dll")]
 	public static extern bool ReleaseCapture();
@@ -72,8 +72,8 @@ public partial class _4K_Crop : Form
 		get
 		{
 			CreateParams createParams = base.CreateParams;
-			// 131072 is CS_DROPSHADOW, which gives the borderless window a shadow.
-			createParams.ClassStyle |= 131072;
+			// CS_DROPSHADOW gives the borderless window a shadow.
+			createParams.ClassStyle |= CS_DROPSHADOW;
 			return createParams;
 		}
 	}
@@ -113,21 +113,21 @@ public partial class _4K_Crop : Form
 		labelMarkOut.Text = "0";
 		checkBoxTrim.Checked = false;
 		frameNum = 0.0;
-		string[] array;
+		string[] files;
 		string dropped;
 		try
 		{
-			array = (string[])e.Data.GetData(DataFormats.FileDrop, autoConvert: false);
+			files = (string[])e.Data.GetData(DataFormats.FileDrop, autoConvert: false);
 			// Only the first dropped file is used. A drop without file data returns here.
-			dropped = array[0];
+			dropped = files[0];
 		}
 		catch
 		{
 			return;
 		}
-		string text = Path.GetExtension(dropped).ToUpper();
+		string extension = Path.GetExtension(dropped).ToUpper();
 		// Any other extension leaves the previous clip, preview and frame data in place.
-		if (text == ".MTS" || text == ".MOV" || text == ".M2V" || text == ".MP4" || text == ".M2T" || text == ".M2TS" || text == ".MXF" || text == ".WMV" || text == ".MPG" || text == ".M4V" || text == ".AVI")
+		if (extension == ".MTS" || extension == ".MOV" || extension == ".M2V" || extension == ".MP4" || extension == ".M2T" || extension == ".M2TS" || extension == ".MXF" || extension == ".WMV" || extension == ".MPG" || extension == ".M4V" || extension == ".AVI")
 		{
 			origFile = dropped;
 			labelFilename.Text = origFile;
@@ -141,42 +141,42 @@ public partial class _4K_Crop : Form
 		// This parses the stderr of the last ffmpeg run, so paintPicture must run before it on a
 		// new clip. The token before "fps" is the rate, and the token after "Duration:" is
 		// hh:mm:ss.ff.
-		string[] array = Regex.Split(error, "\\s+");
-		for (int i = 0; i < array.Length; i++)
+		string[] tokens = Regex.Split(error, "\\s+");
+		for (int i = 0; i < tokens.Length; i++)
 		{
 			// Commas are stripped so that tokens such as "fps," and the duration's trailing comma
 			// match and parse.
-			array[i] = Regex.Replace(array[i], ",", "");
-			if (Regex.IsMatch(array[i], "(^|\\s)fps(\\s|$)"))
+			tokens[i] = Regex.Replace(tokens[i], ",", "");
+			if (Regex.IsMatch(tokens[i], "(^|\\s)fps(\\s|$)"))
 			{
-				fps = array[i - 1];
+				fps = tokens[i - 1];
 				labelFPS1.Text = fps;
 			}
-			if (Regex.IsMatch(array[i], "(^|\\s)Duration:(\\s|$)"))
+			if (Regex.IsMatch(tokens[i], "(^|\\s)Duration:(\\s|$)"))
 			{
-				duration = Regex.Replace(array[i + 1], ",", "");
+				duration = Regex.Replace(tokens[i + 1], ",", "");
 				labelDur.Text = duration;
 			}
 		}
 		if (duration != null)
 		{
-			string[] array2 = Regex.Split(duration, ":");
+			string[] durationParts = Regex.Split(duration, ":");
 			frmrt = double.Parse(fps, CultureInfo.InvariantCulture);
-			double num = double.Parse(array2[0], CultureInfo.InvariantCulture);
-			double num2 = double.Parse(array2[1], CultureInfo.InvariantCulture);
-			double num3 = double.Parse(array2[2], CultureInfo.InvariantCulture);
+			double hours = double.Parse(durationParts[0], CultureInfo.InvariantCulture);
+			double minutes = double.Parse(durationParts[1], CultureInfo.InvariantCulture);
+			double seconds = double.Parse(durationParts[2], CultureInfo.InvariantCulture);
 			// This is the total frame count. For example, 00:00:10.01 at 25 fps gives 250.25,
 			// which rounds to 250, so the slider runs 0..249.
-			double num4 = Math.Round((num * 60.0 * 60.0 + num2 * 60.0 + num3) * frmrt, 0);
-			labelDur.Text = num4.ToString();
-			trackBar1.Maximum = (int)num4 - 1;
+			double totalFrames = Math.Round((hours * 60.0 * 60.0 + minutes * 60.0 + seconds) * frmrt, 0);
+			labelDur.Text = totalFrames.ToString();
+			trackBar1.Maximum = (int)totalFrames - 1;
 		}
 	}
 
 	private void paintPicture()
 	{
 		panel2.Visible = true;
-		string text = frameNum.ToString(CultureInfo.InvariantCulture);
+		string seekSeconds = frameNum.ToString(CultureInfo.InvariantCulture);
 		if (pictureBox1.Image != null)
 		{
 			// This frees the previous frame's bitmap before a new one is loaded.
@@ -187,11 +187,11 @@ public partial class _4K_Crop : Form
 		// A frame left by an earlier run is not shown for this one.
 		File.Delete(tmpDirRoot + "\\cropref.tif");
 		// -ss placed before -i seeks the input to frameNum seconds before one frame is grabbed.
-		argz = "-threads 8 -ss " + text + " -i \"" + origFile + "\" -s 1920x1080 -vframes 1 -pix_fmt rgb24  -y \"" + tmpDirRoot + "\\cropref.tif\"";
+		argz = "-threads 8 -ss " + seekSeconds + " -i \"" + origFile + "\" -s 1920x1080 -vframes 1 -pix_fmt rgb24  -y \"" + tmpDirRoot + "\\cropref.tif\"";
 		if (checkBoxAspect.Checked)
 		{
 			// 2538 is 1080 × 2.35, so the widescreen preview has the 2.35:1 shape at full height.
-			argz = "-threads 8 -ss " + text + " -i \"" + origFile + "\" -s 2538x1080 -vframes 1 -pix_fmt rgb24  -y \"" + tmpDirRoot + "\\cropref.tif\"";
+			argz = "-threads 8 -ss " + seekSeconds + " -i \"" + origFile + "\" -s 2538x1080 -vframes 1 -pix_fmt rgb24  -y \"" + tmpDirRoot + "\\cropref.tif\"";
 		}
 		doProcess();
 		if (File.Exists(tmpDirRoot + "\\cropref.tif"))
@@ -248,22 +248,22 @@ public partial class _4K_Crop : Form
 			return;
 		}
 		Point location = e.Location;
-		int num = location.X - mouseDownLoc.X;
-		int num2 = location.Y - mouseDownLoc.Y;
+		int deltaX = location.X - mouseDownLoc.X;
+		int deltaY = location.Y - mouseDownLoc.Y;
 		try
 		{
-			int num3 = pictureBox1.Location.X + num;
-			int num4 = pictureBox1.Location.Y + num2;
+			int newX = pictureBox1.Location.X + deltaX;
+			int newY = pictureBox1.Location.Y + deltaY;
 			// A move is applied only while the new X stays negative and the image's right edge
 			// stays beyond the panel. For a 1920-wide image in a 960-wide panel, X may range over
 			// -959..-1. The same rule applies to Y below.
-			if (num3 + pictureBox1.Image.Width < pictureBox1.Image.Width && pictureBox1.Image.Width + num3 > panel1.Width)
+			if (newX + pictureBox1.Image.Width < pictureBox1.Image.Width && pictureBox1.Image.Width + newX > panel1.Width)
 			{
-				pictureBox1.Location = new Point(num3, pictureBox1.Location.Y);
+				pictureBox1.Location = new Point(newX, pictureBox1.Location.Y);
 			}
-			if (num4 + pictureBox1.Image.Height < pictureBox1.Image.Height && pictureBox1.Image.Height + num4 > panel1.Height)
+			if (newY + pictureBox1.Image.Height < pictureBox1.Image.Height && pictureBox1.Image.Height + newY > panel1.Height)
 			{
-				pictureBox1.Location = new Point(pictureBox1.Location.X, num4);
+				pictureBox1.Location = new Point(pictureBox1.Location.X, newY);
 			}
 			lbCordinates.Text = Math.Abs(pictureBox1.Location.X) + ", " + Math.Abs(pictureBox1.Location.Y);
 		}
@@ -294,9 +294,9 @@ public partial class _4K_Crop : Form
 		if (e.Button == MouseButtons.Left && WindowState != FormWindowState.Maximized)
 		{
 			ReleaseCapture();
-			// 161 and 2 are WM_NCLBUTTONDOWN and HT_CAPTION, so dragging the client area moves the
-			// borderless window like a title bar.
-			SendMessage(Handle, 161, 2, 0);
+			// A caption hit lets dragging the client area move the borderless window like a title
+			// bar.
+			SendMessage(Handle, WM_NCLBUTTONDOWN, HT_CAPTION, 0);
 		}
 	}
 
@@ -344,20 +344,20 @@ public partial class _4K_Crop : Form
 		// The preview frame is rendered at 1920x1080, half the width and height of a 3840x2160
 		// source, so the pan offset is doubled to get source pixels. For example, a preview
 		// dragged to (-480, -270) crops at 960:540.
-		string text = " -vf crop=1920:1080:" + Math.Abs(pictureBox1.Location.X * 2) + ":" + Math.Abs(pictureBox1.Location.Y * 2);
+		string cropFilter = " -vf crop=1920:1080:" + Math.Abs(pictureBox1.Location.X * 2) + ":" + Math.Abs(pictureBox1.Location.Y * 2);
 		if (checkBoxAspect.Checked)
 		{
-			text += ",setdar=dar=2.35/1";
+			cropFilter += ",setdar=dar=2.35/1";
 		}
-		argz = "-threads 8 -i \"" + origFile + "\"" + text + codec + " -c:a copy -strict experimental -y \"" + saveFileName + "\"";
+		argz = "-threads 8 -i \"" + origFile + "\"" + cropFilter + codec + " -c:a copy -strict experimental -y \"" + saveFileName + "\"";
 		if (checkBoxTrim.Checked)
 		{
 			// The marks are frame numbers. The in point is divided by the frame rate to give
 			// seconds for -ss, and out minus in gives the frame count for -vframes. For example,
 			// in 50 and out 150 at 25 fps give -ss 2 and 100 frames.
-			double num = double.Parse(labelMarkIn.Text) / frmrt;
-			double num2 = double.Parse(labelMarkOut.Text, CultureInfo.InvariantCulture) - double.Parse(labelMarkIn.Text, CultureInfo.InvariantCulture);
-			argz = "-threads 8 -i \"" + origFile + "\" -ss " + num.ToString(CultureInfo.InvariantCulture) + " -vframes " + num2 + text + codec + " -c:a copy -strict experimental -y \"" + saveFileName + "\"";
+			double startSeconds = double.Parse(labelMarkIn.Text) / frmrt;
+			double frameCount = double.Parse(labelMarkOut.Text, CultureInfo.InvariantCulture) - double.Parse(labelMarkIn.Text, CultureInfo.InvariantCulture);
+			argz = "-threads 8 -i \"" + origFile + "\" -ss " + startSeconds.ToString(CultureInfo.InvariantCulture) + " -vframes " + frameCount + cropFilter + codec + " -c:a copy -strict experimental -y \"" + saveFileName + "\"";
 		}
 		bwConvert.RunWorkerAsync();
 	}
@@ -400,7 +400,7 @@ public partial class _4K_Crop : Form
 		// This runs for each stderr line of the render, on the window's thread (the process's
 		// SynchronizingObject).
 		Control.CheckForIllegalCrossThreadCalls = false;
-		string text = "";
+		string frame = "";
 		if (outLine.Data != null)
 		{
 			string input = Regex.Replace(outLine.Data.ToString(), "=", " ");
@@ -409,19 +409,19 @@ public partial class _4K_Crop : Form
 				// A progress line such as "frame=  123 fps= 25 ..." with '=' turned into spaces
 				// splits into [frame, 123, fps, 25, ...]. So index 1 is the frame and index 3 is
 				// the speed.
-				string[] array = Regex.Split(input, "\\s+");
-				string text2 = Regex.Replace(array[3], "=", "");
-				text2 = "fps " + text2;
+				string[] words = Regex.Split(input, "\\s+");
+				string speed = Regex.Replace(words[3], "=", "");
+				speed = "fps " + speed;
 				try
 				{
-					text = Regex.Replace(array[0], "=", "");
-					text = "rendering frame " + array[1];
-					labelLog.Text = text + "   speed " + text2;
+					frame = Regex.Replace(words[0], "=", "");
+					frame = "rendering frame " + words[1];
+					labelLog.Text = frame + "   speed " + speed;
 				}
 				catch
 				{
 				}
-				labelLog.Text = text + "   speed " + text2;
+				labelLog.Text = frame + "   speed " + speed;
 			}
 		}
 	}
@@ -441,7 +441,7 @@ public partial class _4K_Crop : Form
 	{
 		// The slider value is a frame index, and dividing by the frame rate gives seconds for -ss.
 		// For example, frame 100 at 25 fps is 4.0.
-		frameNum = (double)trackBar1.Value / frmrt;
+		frameNum = trackBar1.Value / frmrt;
 		paintPicture();
 	}
 
@@ -452,7 +452,7 @@ public partial class _4K_Crop : Form
 	private void trackBar1_Scroll(object sender, EventArgs e)
 	{
 		textBoxFrameNum.Text = trackBar1.Value.ToString();
-		frameNum = (double)trackBar1.Value / frmrt;
+		frameNum = trackBar1.Value / frmrt;
 	}
 
 	private void buttonDAR_Click(object sender, EventArgs e)
@@ -471,7 +471,7 @@ public partial class _4K_Crop : Form
 		}
 		trackBar1.Value--;
 		textBoxFrameNum.Text = trackBar1.Value.ToString();
-		frameNum = (double)trackBar1.Value / frmrt;
+		frameNum = trackBar1.Value / frmrt;
 		paintPicture();
 	}
 
@@ -487,7 +487,7 @@ public partial class _4K_Crop : Form
 		}
 		trackBar1.Value++;
 		textBoxFrameNum.Text = trackBar1.Value.ToString();
-		frameNum = (double)trackBar1.Value / frmrt;
+		frameNum = trackBar1.Value / frmrt;
 		paintPicture();
 	}
 
@@ -533,7 +533,7 @@ public partial class _4K_Crop : Form
 	{
 		// The marks hold whole frame numbers, which move the slider straight back to that frame.
 		trackBar1.Value = int.Parse(labelMarkIn.Text, CultureInfo.InvariantCulture);
-		frameNum = (double)trackBar1.Value / frmrt;
+		frameNum = trackBar1.Value / frmrt;
 		textBoxFrameNum.Text = labelMarkIn.Text;
 		paintPicture();
 	}
@@ -541,7 +541,7 @@ public partial class _4K_Crop : Form
 	private void labelMarkOut_MouseDoubleClick(object sender, MouseEventArgs e)
 	{
 		trackBar1.Value = int.Parse(labelMarkOut.Text, CultureInfo.InvariantCulture);
-		frameNum = (double)trackBar1.Value / frmrt;
+		frameNum = trackBar1.Value / frmrt;
 		textBoxFrameNum.Text = labelMarkOut.Text;
 		paintPicture();
 	}
@@ -569,9 +569,9 @@ public partial class _4K_Crop : Form
 
 	private void button1_Click(object sender, EventArgs e)
 	{
-		string text = " -vf crop=1920:1080:" + Math.Abs(pictureBox1.Location.X * 2) + ":" + Math.Abs(pictureBox1.Location.Y * 2);
+		string cropFilter = " -vf crop=1920:1080:" + Math.Abs(pictureBox1.Location.X * 2) + ":" + Math.Abs(pictureBox1.Location.Y * 2);
 		// ffplay shows the same crop the render would use, in a 960x540 window and without audio.
-		argz = "-threads 8 -i \"" + origFile + "\"" + text + " -x 960 -y 540 -framedrop -an ";
+		argz = "-threads 8 -i \"" + origFile + "\"" + cropFilter + " -x 960 -y 540 -framedrop -an ";
 		try
 		{
 			Process process = new Process();
@@ -665,7 +665,7 @@ public partial class _4K_Crop : Form
 		textBoxFrameNum.Text = trackBar1.Value.ToString();
 		// Playback only advances the slider. The timer stops once the last frame is reached, and
 		// the preview is repainted only on pause.
-		if (double.Parse(textBoxFrameNum.Text, CultureInfo.InvariantCulture) > (double)(trackBar1.Maximum - 1))
+		if (double.Parse(textBoxFrameNum.Text, CultureInfo.InvariantCulture) > trackBar1.Maximum - 1)
 		{
 			timerFrames.Enabled = false;
 		}
@@ -683,7 +683,7 @@ public partial class _4K_Crop : Form
 		{
 			buttonPlay.Text = ">";
 			timerFrames.Enabled = false;
-			frameNum = (double)trackBar1.Value / frmrt;
+			frameNum = trackBar1.Value / frmrt;
 			// The frame is refreshed here because ticks do not repaint.
 			paintPicture();
 		}
