@@ -235,7 +235,7 @@ partial class _4K_Crop
 		buttonConvert.Click += buttonConvert_Click;
 		contextMenuStripCodec.BackColor = Color.Silver;
 		contextMenuStripCodec.Font = new Font("Calibri", 9f, FontStyle.Regular, GraphicsUnit.Point, 0);
-		contextMenuStripCodec.Items.AddRange(new ToolStripItem[13] { toolStripMenuItem33, h265444ToolStripMenuItem, toolStripMenuItem20, toolStripMenuItem34, toolStripMenuItem35, oP1aMXFToolStripMenuItem, toolStripMenuItem36, toolStripMenuItem37, wrapToMOVToolStripMenuItem, toolStripMenuItem38, toolStripMenuItem7, k444DownScaleToolStripMenuItem, toolStripMenuItem39 });
+		contextMenuStripCodec.Items.AddRange(new ToolStripItem[] { toolStripMenuItem33, h265444ToolStripMenuItem, toolStripMenuItem20, toolStripMenuItem34, toolStripMenuItem35, oP1aMXFToolStripMenuItem, toolStripMenuItem36, toolStripMenuItem37, wrapToMOVToolStripMenuItem, toolStripMenuItem38, toolStripMenuItem7, k444DownScaleToolStripMenuItem, toolStripMenuItem39 });
 		contextMenuStripCodec.Name = "contextMenuStrip1";
 		contextMenuStripCodec.RenderMode = ToolStripRenderMode.Professional;
 		contextMenuStripCodec.ShowImageMargin = false;
@@ -319,7 +319,7 @@ partial class _4K_Crop
 		toolStripMenuItem39.Text = "TIFF Sequence (48-bit) ";
 		contextMenuStrip2.BackColor = Color.Black;
 		contextMenuStrip2.Font = new Font("Microsoft Sans Serif", 9.75f);
-		contextMenuStrip2.Items.AddRange(new ToolStripItem[2] { toolStripMenuItem2, toolStripMenuItem1 });
+		contextMenuStrip2.Items.AddRange(new ToolStripItem[] { toolStripMenuItem2, toolStripMenuItem1 });
 		contextMenuStrip2.Name = "contextMenuStrip1";
 		contextMenuStrip2.RenderMode = ToolStripRenderMode.Professional;
 		contextMenuStrip2.ShowImageMargin = false;
@@ -551,7 +551,7 @@ partial class _4K_Crop
 		labelDur.Text = "0";
 		contextMenuStripDAR.BackColor = Color.Silver;
 		contextMenuStripDAR.Font = new Font("Calibri", 9f, FontStyle.Regular, GraphicsUnit.Point, 0);
-		contextMenuStripDAR.Items.AddRange(new ToolStripItem[6] { toolStripMenuItem18, toolStripMenuItem13, toolStripMenuItem14, toolStripMenuItem15, toolStripMenuItem16, toolStripMenuItem19 });
+		contextMenuStripDAR.Items.AddRange(new ToolStripItem[] { toolStripMenuItem18, toolStripMenuItem13, toolStripMenuItem14, toolStripMenuItem15, toolStripMenuItem16, toolStripMenuItem19 });
 		contextMenuStripDAR.Name = "contextMenuStrip1";
 		contextMenuStripDAR.RenderMode = ToolStripRenderMode.Professional;
 		contextMenuStripDAR.ShowImageMargin = false;
