@@ -1010,7 +1010,8 @@ namespace Convert_V2
 					
 					// A missing or empty WAV means the source had no audio, so the wrap is done
 					// without --wave.
-					if (!File.Exists(renderDir + "\\" + currFileName + ".wav") || new System.IO.FileInfo(renderDir + "\\" + currFileName + ".wav").Length == 0)
+					FileInfo wav = new FileInfo(renderDir + "\\" + currFileName + ".wav");
+					if (!wav.Exists || wav.Length == 0)
 					{		
 						argz = "-t avid --project  \"" +  dirPath + "\" -f " + preFPS + " -o  \"" + renderDir + "\\" + fileTitle + "\" --clip  \"" +  currFileName + "\" -y " + renderTimecode + " --tape " + textBoxPrefix.Text + essence + " \"" + renderDir + "\\" + currFileName + ".mov\"";
 						try
